@@ -1,0 +1,12 @@
+using Microsoft.Practices.Prism.PubSubEvents;
+
+namespace Zenvatix.Apps.ThemeCreator.Events
+{
+    /// <summary>
+    /// Payload is a bool flag whose meaning subscribers define.
+    /// </summary>
+    public class RefreshControlsListEvent : PubSubEvent<bool>
+    {
+        // intentionally left blank
+    }
+}

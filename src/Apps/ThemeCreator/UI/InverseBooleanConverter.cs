@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Zenvatix.Apps.ThemeCreator.UI
+{
+	[ValueConversion(typeof(bool), typeof(bool))]
+	public class InverseBooleanConverter : IValueConverter
+	{
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			// Only bool targets are accepted. A null or non-bool value fails at the cast.
+			if (targetType != typeof(bool))
+			{
+				throw new InvalidOperationException("The target must be a boolean");
+			}
+
+			return !(bool)value;
+		}
+
+		/// <summary>
+		/// One-way only.
+		/// </summary>
+		public object ConvertBack(object value, Type targetType,
+			object parameter, CultureInfo culture)
+		{
+			throw new NotSupportedException();
+		}
+	}
+
+}
