@@ -1,0 +1,11 @@
+namespace Zenvatix.Libs.SWF.Tags
+{
+    public class FrameLabelTag : BaseTag
+    {
+        public FrameLabelTag() :
+            base()
+        {
+            this._tagCode = 43;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zenvatix.Libs.SWF.Tags
+{
+    public class ShowFrameTag : BaseTag
+    {
+        public ShowFrameTag() :
+            base()
+        {
+            this._tagCode = 1;
+        }
+    }
+}
