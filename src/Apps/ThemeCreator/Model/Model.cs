@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
 using Zenvatix.Apps.ThemeCreator.Model.Fonts.Crestron;
-using Zenvatix.Apps.ThemeCreator.Model.PropertyHelpers;
 using Zenvatix.Apps.ThemeCreator.Model.StringUtility;
 using Zenvatix.Apps.ThemeCreator.Properties;
 using Zenvatix.Apps.ThemeCreator.UI.Imaging;

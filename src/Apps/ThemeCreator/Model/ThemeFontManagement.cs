@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using Zenvatix.Apps.ThemeCreator.Utility;
 using Zenvatix.Apps.ThemeCreator.Model.Fonts;
 
 namespace Zenvatix.Apps.ThemeCreator.Model
@@ -120,7 +119,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         /// </summary>
         public void AddFontName(string fontName, string fontSubstituteName)
         {
-            FontCollection fc = Zenvatix.Apps.ThemeCreator.CoreDataSingleton.Instance.InstalledFonts;
+            FontCollection fc = Zenvatix.Apps.ThemeCreator.Model.CoreDataSingleton.Instance.InstalledFonts;
             FontName fn = fc.GetFontFamilyByName(fontName);
             string targetFontName = fontName;
             if ((null == fn) && (!String.IsNullOrEmpty(fontSubstituteName)))

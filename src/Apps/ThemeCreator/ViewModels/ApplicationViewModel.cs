@@ -20,7 +20,6 @@ using Zenvatix.Apps.ThemeCreator.Properties;
 // Models
 using Zenvatix.Apps.ThemeCreator.Model;
 using Zenvatix.Apps.Generic.Model;
-using Zenvatix.Apps.Generic.UI.Views;
 
 // Views
 using Zenvatix.Apps.ThemeCreator.UI;

@@ -125,7 +125,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			fd.DefaultExt = sDefaultProjectExt;
 			fd.Filter = sProjectFilter;
 
-			fd.InitialDirectory = System.IO.Path.GetDirectoryName(Properties.Settings.Default.ImportCompiledThemeFilepath);
+			// GetDirectoryName throws for the empty path that the setting holds until a theme is imported.
+			if (!string.IsNullOrEmpty(Properties.Settings.Default.ImportCompiledThemeFilepath))
+				fd.InitialDirectory = System.IO.Path.GetDirectoryName(Properties.Settings.Default.ImportCompiledThemeFilepath);
 			Nullable<bool> result = fd.ShowDialog();
 			if (result == true)
 			{

@@ -22,7 +22,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 			Close();
 		}
 
-		public static MessageButton Show(string title, string subject, string body, MessageIcon icon, MessageButton buttons, string remQuestion = null)
+		public static MessageButton Show(string title, string subject, string body, MessageIcon icon, MessageButton buttons = MessageButton.Ok, string remQuestion = null)
 		{
 			MessageDialog dlg = new MessageDialog();
 			MessageViewModel vm = (MessageViewModel)dlg.DataContext;

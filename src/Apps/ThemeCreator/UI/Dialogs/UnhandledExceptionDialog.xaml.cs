@@ -18,8 +18,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 		public UnhandledExceptionDialog(Exception e)
 		{
 			InitializeComponent();
-			this.DataContext = this;
 			Message = e.ToString();
+			this.DataContext = this;
 		}
 
 		private void OnContinue(object sender, RoutedEventArgs e)

@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+using Zenvatix.Apps.ThemeCreator.Model;
+using Zenvatix.Apps.ThemeCreator.Model.Fonts;
+
+namespace ThemeCreator.Tests.Model
+{
+    /// <summary>
+    /// Font management and the font library script, on fonts read from TrueType files.
+    /// </summary>
+    public class FontTests
+    {
+        const string FontDir = "/usr/share/fonts/truetype/dejavu";
+
+        public FontTests()
+        {
+            FontCollection installed = CoreDataSingleton.Instance.InstalledFonts;
+            installed.Families.Clear();
+            foreach (string file in new[] { "DejaVuSans.ttf", "DejaVuSans-Bold.ttf", "DejaVuSerif.ttf" })
+                installed.Add(new FontInfo(Path.Combine(FontDir, file)));
+        }
+
+        static Theme ThemeUsing(string styleFont, string stateFont)
+        {
+            Theme theme = ProjectTests.NewTheme();
+            theme.Styles[0].Font.Name = styleFont;
+            theme.Styles[0].States[0].Font.Name = stateFont;
+            return theme;
+        }
+
+        [Fact]
+        public void MissingFamiliesAreCountedAndReplacedEverywhere()
+        {
+            Theme theme = ThemeUsing("DejaVu Sans", "Missing Font");
+            var unused = new ThemeStyle(theme) { UIDAttribute = 8 };
+            unused.Font.Name = "Missing Font";
+            theme.AddStyle(unused);
+
+            ThemeFontReferenceCollection fonts = theme.EnumerateReferencedFontFamilies();
+            Assert.True(fonts.GetFontByName("DejaVu Sans").IsInstalled);
+            Assert.False(fonts.GetFontByName("Missing Font").IsInstalled);
+            Assert.Equal(1, theme.CountMissingFonts());
+
+            theme.GlobalReplaceFontFamily("Missing Font", "DejaVu Serif");
+
+            Assert.Equal("DejaVu Serif", theme.Styles[0].States[0].Font.Name);
+            Assert.Equal("DejaVu Serif", unused.Font.Name);
+            Assert.Equal("DejaVu Sans", theme.Styles[0].Font.Name);
+            Assert.Equal(0, theme.CountMissingFonts());
+        }
+
+        [Fact]
+        public void FontScriptEmbedsEachInstalledStyleWithItsRange()
+        {
+            Theme theme = ThemeUsing("DejaVu Sans", "DejaVu Sans");
+
+            string as3 = new FontScript(theme, out ThemeFontReferenceCollection fontRef).AS3;
+
+            Assert.Equal(new[] { FontUnicodeLanguage.Latin }, fontRef.GetFontByName("DejaVu Sans").IncludeUnicodeRange);
+            string range = new FontUnicodeSet(fontRef.GetFontByName("DejaVu Sans").IncludeUnicodeRange).ToString();
+            Assert.Equal("U+0020-U+007E,U+00A0-U+024F", range);
+            foreach (string file in new[] { "DejaVuSans.ttf", "DejaVuSans-Bold.ttf" })
+                Assert.Contains($"[Embed(source='{FontDir}/{file}'", as3);
+            Assert.Equal(2, as3.Split("unicodeRange='" + range + "'").Length - 1);
+            Assert.Contains("private var DejaVuSans:Class;", as3);
+            Assert.Contains("private var DejaVuSansBold:Class;", as3);
+            Assert.DoesNotContain("DejaVuSerif", as3);
+        }
+
+        [Fact]
+        public void UnicodeSetMergesLanguagesInOrder()
+        {
+            var set = new FontUnicodeSet(new() { FontUnicodeLanguage.Arabic, FontUnicodeLanguage.Hebrew, FontUnicodeLanguage.Cyrillic, FontUnicodeLanguage.Hebrew });
+            Assert.Equal("U+0400-U+052F,U+0590-U+06FF", set.ToString());
+        }
+    }
+}
