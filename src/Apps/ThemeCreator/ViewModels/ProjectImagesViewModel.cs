@@ -4,7 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using Microsoft.Practices.Prism.PubSubEvents;
+using Zenvatix.Apps.ThemeCreator.Events;
 using Zenvatix.Apps.ThemeCreator.Model;
+using Zenvatix.Apps.ThemeCreator.UI.Dialogs;
 
 namespace Zenvatix.Apps.ThemeCreator.ViewModels
 {
@@ -92,6 +95,14 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         private FileSystemWatcher _watcher;
         private double _thumbnailMaxWidth = double.PositiveInfinity;
 
+        public ProjectImagesViewModel()
+        {
+            // The watcher is switched on the publisher's (UI) thread, so that it is off before the
+            // next project is read rather than once the UI thread is free again.
+            CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageWatcherEvent>().Subscribe(OnImageWatcherEventHandler, ThreadOption.PublisherThread);
+            CoreDataSingleton.Instance.EventAggregator.GetEvent<PurgeUnusedImagesEvent>().Subscribe(OnPurgeUnusedImagesEventHandler, ThreadOption.UIThread);
+        }
+
         public ObservableCollection<ProjectImage> ImageList { get; } = new ObservableCollection<ProjectImage>();
 
         /// <summary>
@@ -162,6 +173,44 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             }
         }
 
+        /// <summary>
+        /// False releases the folder while another project is opened; true follows the new one.
+        /// </summary>
+        private void OnImageWatcherEventHandler(bool watch)
+        {
+            if (watch)
+                StartWatching();
+            else
+                StopWatching();
+        }
+
+        private void OnPurgeUnusedImagesEventHandler(bool purge)
+        {
+            if (MessageDialog.Show("Purge Unused Images", "Images that no style state or the theme preview uses will be deleted from the project's Images folder.", "This operation cannot be undone.\n\nDo you want to proceed?", MessageIcon.Warning, MessageButton.YesNo) == MessageButton.Yes)
+            {
+                PurgeUnusedImages();
+            }
+        }
+
+        /// <summary>
+        /// Deletes every file of the Images folder that Theme.IsImageUsed says the open theme does
+        /// not use, and drops it from the list; the images kept keep their in-use marks.
+        /// </summary>
+        internal void PurgeUnusedImages()
+        {
+            Theme theme = CoreDataSingleton.Instance.ThemeContext;
+
+            foreach (string file in Directory.GetFiles(ImagesDirectory))
+            {
+                string name = Path.GetFileName(file);
+                if (!theme.IsImageUsed(name))
+                {
+                    File.Delete(file);
+                    RemoveImage(name);
+                }
+            }
+        }
+
         private void ReloadImages()
         {
             ImageList.Clear();
@@ -182,10 +231,20 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             MainWindow.Dispatcher.BeginInvoke(new Action(() => RefreshImage(e)));
         }
 
+        /// <summary>
+        /// A rename points the theme's states at the new name before the list changes. Open
+        /// documents hear of every change once the list holds the new file: a file saved over by
+        /// a rename is a change too, so a rename is also published as an invalidated image.
+        /// </summary>
         private void RefreshImage(FileSystemEventArgs e)
         {
-            if (e is RenamedEventArgs renamed)
+            ProjectImage previous = GetImageByFilename(e.Name);
+
+            RenamedEventArgs renamed = e as RenamedEventArgs;
+            if (renamed != null)
             {
+                CoreDataSingleton.Instance.ThemeContext.UpdateProjectImageReference(renamed.OldName, renamed.Name);
+                previous = previous ?? GetImageByFilename(renamed.OldName);
                 RemoveImage(renamed.OldName);
             }
 
@@ -193,9 +252,22 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 
             if (e.ChangeType != WatcherChangeTypes.Deleted && File.Exists(e.FullPath))
             {
+                ProjectImage image = new ProjectImage(e.FullPath);
+                if (previous != null)
+                {
+                    image.IsProjectImageOpen = previous.IsProjectImageOpen;
+                    image.IsProjectImageInUse = previous.IsProjectImageInUse;
+                }
+
                 int index = ImageList.TakeWhile(pi => String.Compare(pi.Name, e.Name, StringComparison.OrdinalIgnoreCase) < 0).Count();
-                ImageList.Insert(index, new ProjectImage(e.FullPath));
+                ImageList.Insert(index, image);
             }
+
+            if (renamed != null)
+            {
+                CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageRenamedEvent>().Publish(new ImageRenamedArgs { fromName = renamed.OldName, toName = renamed.Name });
+            }
+            CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageInvalidatedEvent>().Publish(e.Name);
         }
 
         private void RemoveImage(string name)

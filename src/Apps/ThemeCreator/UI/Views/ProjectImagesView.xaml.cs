@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Zenvatix.Apps.ThemeCreator.Events;
+using Zenvatix.Apps.ThemeCreator.Model;
 
 namespace Zenvatix.Apps.ThemeCreator.UI.Views
 {
@@ -49,9 +51,14 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
             }
         }
 
-        private void ListView_Selected(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Asks the styles list to highlight the styles that use the image just selected (with
+        /// several selected, the last one added); an empty selection clears the highlight.
+        /// </summary>
+        private void ListView_Selected(object sender, SelectionChangedEventArgs e)
         {
-
+            var image = (e.AddedItems.Count > 0 ? e.AddedItems[e.AddedItems.Count - 1] : imageList.SelectedItem) as ViewModels.ProjectImage;
+            CoreDataSingleton.Instance.EventAggregator.GetEvent<RefreshStylesListEvent>().Publish(new RefreshStylesListData(image != null ? image.Name : null));
         }
 
         /// <summary>
