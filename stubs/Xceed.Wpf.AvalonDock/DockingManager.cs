@@ -257,7 +257,10 @@ namespace Xceed.Wpf.AvalonDock
             foreach (LayoutAnchorable anchorable in anchorablePane.Children)
             {
                 anchorable.Pane = anchorablePane;
-                anchorable.Tab = new TabItem { Header = anchorable.Title, Content = anchorable.Content, Tag = anchorable };
+                anchorable.Tab = new TabItem { Header = anchorable.Title, Content = anchorable.Content, Tag = anchorable, AllowDrop = true };
+                // A drag that hovers over a tab brings that tab forward, so that a drag can reach
+                // the pane behind it (for example from the styles list to the controls tree).
+                anchorable.Tab.DragEnter += (sender, e) => ((TabItem)sender).IsSelected = true;
                 if (!anchorable.IsHidden)
                 {
                     view.Items.Add(anchorable.Tab);
