@@ -18,12 +18,12 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
     {
         private bool _isProjectImageOpen;
         private bool _isProjectImageInUse;
+        private BitmapImage _thumbnail;
 
         public ProjectImage(string sourcePath)
         {
             SourcePath = sourcePath;
             Name = Path.GetFileName(sourcePath);
-            Thumbnail = LoadBitmap(sourcePath);
         }
 
         /// <summary>
@@ -34,9 +34,19 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         public string SourcePath { get; private set; }
 
         /// <summary>
-        /// The image at full size; null when the file cannot be decoded.
+        /// The image at full size, decoded when first asked for; null when the file cannot be decoded.
         /// </summary>
-        public BitmapImage Thumbnail { get; private set; }
+        public BitmapImage Thumbnail
+        {
+            get
+            {
+                if (_thumbnail == null)
+                {
+                    _thumbnail = LoadBitmap(SourcePath);
+                }
+                return _thumbnail;
+            }
+        }
 
         /// <summary>
         /// A style open in another document uses this image.
