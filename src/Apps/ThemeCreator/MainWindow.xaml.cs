@@ -173,6 +173,7 @@ namespace Zenvatix.Apps.ThemeCreator
 
             vm.ControlReference.ReadControls();
             vm.InitialiseStartupProject();
+            vm.CheckForNewVersion();
 
             controlsUserControl.UpdateControlsByCategory();
             stylesUserControl.UpdateStyles();
@@ -363,23 +364,54 @@ namespace Zenvatix.Apps.ThemeCreator
 
             if (res.GetValueOrDefault())
             {
-                var viewModel = (ApplicationViewModel)DataContext;
+                OpenThemeFile(dlg.FileName);
+            }
+        }
 
-                try
+        private void OpenThemeFile(string filepath)
+        {
+            var viewModel = (ApplicationViewModel)DataContext;
+
+            try
+            {
+                // Exceptions from opening are swallowed, and watching restarts only when the
+                // open reports success.
+                var opened = viewModel.OpenProject(filepath, false);
+                if (opened)
                 {
-                    // Exceptions from opening are swallowed, and watching restarts only when the
-                    // open reports success.
-                    var opened = viewModel.OpenProject(dlg.FileName, false);
-                    if (opened)
-                    {
-                        // Start Watching NEW active Project's images
-                        imagesUserControl.StartWatching();
-                    }
+                    // Start Watching NEW active Project's images
+                    imagesUserControl.StartWatching();
                 }
-                catch (Exception)
+            }
+            catch (Exception)
+            {
+                // Otherwise ignore.
+            }
+        }
+
+        /// <summary>
+        /// A project file dropped on the window opens as Open Theme does; a compiled theme opens
+        /// the Import Theme dialog with that file chosen.
+        /// </summary>
+        private void OnFileDrop(object sender, DragEventArgs e)
+        {
+            string path = GetFilePathAndType(e, out bool isVtzProj, out bool isTCProj, out bool isC3Theme);
+
+            if (isTCProj)
+            {
+                MessageButton result;
+                if (!((ApplicationViewModel)DataContext).SaveDirtyProject(out result))
                 {
-                    // Otherwise ignore.
+                    return;
                 }
+
+                imagesUserControl.StopWatching();
+                OpenThemeFile(path);
+            }
+            else if (isC3Theme)
+            {
+                Settings.Default.ImportCompiledThemeFilepath = path;
+                OnImportTheme(sender, e);
             }
         }
 

@@ -113,5 +113,20 @@ namespace ThemeCreator.Tests.Model
             Assert.True(core.CompareAppVersionTo("1.0.1.0") < 0);
             Assert.True(core.CompareAppVersionTo("not a version") > 0);
         }
+
+        [Fact]
+        public void VersionCheckAnswersOnlyANewerVersion()
+        {
+            var core = CoreDataSingleton.Instance;
+            string file = Path.Combine(dir, "version.txt");
+            string address = new Uri(file).AbsoluteUri;
+
+            File.WriteAllText(file, "9.0.0.0\n");
+            Assert.Equal("9.0.0.0", core.GetNewerAppVersion(address));
+            File.WriteAllText(file, core.AppVersion);
+            Assert.Null(core.GetNewerAppVersion(address));
+            File.Delete(file);
+            Assert.Null(core.GetNewerAppVersion(address));
+        }
     }
 }

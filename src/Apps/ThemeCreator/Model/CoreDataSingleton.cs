@@ -112,6 +112,22 @@ namespace Zenvatix.Apps.ThemeCreator.Model {
             }
         }
 
+        /// <summary>
+        /// Reads the newest version number from the text file at the address and returns it when
+        /// it is newer than this version. No answer, or no newer version, gives null.
+        /// </summary>
+        public string GetNewerAppVersion(string address) {
+            try {
+                using (var client = new System.Net.WebClient()) {
+                    string latest = client.DownloadString(address).Trim();
+                    return (CompareAppVersionTo(latest) < 0) ? latest : null;
+                }
+            }
+            catch (System.Net.WebException) {
+                return null;
+            }
+        }
+
         private static void DecomposeVersion(string ver, out int maj, out int min, out int bld, out int rev) {
             System.Text.RegularExpressions.Regex rgVer = new System.Text.RegularExpressions.Regex(@"(\d+)\.(\d+)\.(\d+)\.(\d+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             System.Text.RegularExpressions.Match mVer = rgVer.Match(ver);

@@ -249,5 +249,17 @@ namespace Zenvatix.Apps.ThemeCreator.Properties {
                 this["OptionAlwaysSaveBeforeCompile"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://downloads.example/themecreator/version.txt")]
+        public global::System.String VersionCheckAddress {
+            get {
+                return ((global::System.String)(this["VersionCheckAddress"]));
+            }
+            set {
+                this["VersionCheckAddress"] = value;
+            }
+        }
     }
 }

@@ -1346,7 +1346,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             {
                 if (doc.refStyle == style)
                 {
-                    doc.RaisePropertyChanged("StyleId");
+                    doc.RaisePropertyChanged("StyleID");
                 }
             }
         }
@@ -1659,6 +1659,23 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 #endregion
 
 #region Maintenance Updates
+
+        /// <summary>
+        /// Looks for a newer version in the background. Only a newer version prompts the user, on
+        /// the UI thread; no answer prompts nothing.
+        /// </summary>
+        public void CheckForNewVersion()
+        {
+            string address = Settings.Default.VersionCheckAddress;
+
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                string newVer = CoreDataSingleton.Instance.GetNewerAppVersion(address);
+
+                if (newVer != null)
+                    CoreDataSingleton.Instance.EventAggregator.GetEvent<VersionUpdateAvailableEvent>().Publish(newVer);
+            });
+        }
 
         private void OnVersionUpdateAvailableEventHandler(string newVer)
         {

@@ -555,7 +555,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             if (matchingClasses.Count == 0)
             {
                 // Image doesn't belong to any themecreator images (probably part of an anim, or the animator's preview)
-                s = String.Format("unknown_image_{0}.png", tag.CharacterId);
+                s = String.Format("unknown_image_{0}.jpg", tag.CharacterId);
             }
             else
             {

@@ -220,8 +220,15 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             colorDialog.Top = point.Y; // place near mouse position
             colorDialog.Left = point.X; // as well
 
+            colorDialog.StartingColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(DefaultFontColour);
+
             // without owner it opens in WPFs default position
-            colorDialog.ShowDialog();
+            if (colorDialog.ShowDialog() == true)
+            {
+                // Color.ToString gives the "#AARRGGBB" form the project defaults hold.
+                this.DefaultFontColour = colorDialog.SelectedColor.ToString();
+                RaisePropertyChanged("DefaultFontColour");
+            }
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
                 {
                     thisTextBox.Text = Settings.Default.ImportCompiledThemeFilepath;
                 }
-                ((ImportThemeViewModel)this.DataContext).DeriveProjectName();
+                ((ImportThemeViewModel)this.DataContext).DeriveProjectName(thisTextBox.Text);
             }
         }
         private void DirectoryDrop(object sender, DragEventArgs e)
