@@ -13,11 +13,16 @@ namespace ThemeCreator.Tests.Model
     {
         const string FontDir = "/usr/share/fonts/truetype/dejavu";
 
-        public FontTests()
+        public FontTests() => Install("DejaVuSans.ttf", "DejaVuSans-Bold.ttf", "DejaVuSerif.ttf");
+
+        /// <summary>
+        /// Makes the given DejaVu files the installed fonts.
+        /// </summary>
+        internal static void Install(params string[] files)
         {
             FontCollection installed = CoreDataSingleton.Instance.InstalledFonts;
             installed.Families.Clear();
-            foreach (string file in new[] { "DejaVuSans.ttf", "DejaVuSans-Bold.ttf", "DejaVuSerif.ttf" })
+            foreach (string file in files)
                 installed.Add(new FontInfo(Path.Combine(FontDir, file)));
         }
 

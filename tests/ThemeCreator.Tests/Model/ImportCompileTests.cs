@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Xml;
 using Xunit;
 using Zenvatix.Apps.ThemeCreator.Model;
-using Zenvatix.Apps.ThemeCreator.Model.Fonts;
 using Zenvatix.Apps.ThemeCreator.Model.Fonts.Crestron;
 using Zenvatix.Apps.ThemeCreator.Properties;
 using Zenvatix.Apps.ThemeCreator.ViewModels;
@@ -34,10 +33,7 @@ namespace ThemeCreator.Tests.Model
             imageDir = Path.Combine(dir, "proj") + "\\Images";
             File.WriteAllText(Path.Combine(Directory.CreateDirectory(imageDir).FullName, "red.png"), "");
 
-            FontCollection installed = CoreDataSingleton.Instance.InstalledFonts;
-            installed.Families.Clear();
-            foreach (string file in new[] { "DejaVuSans.ttf", "DejaVuSerif.ttf" })
-                installed.Add(new FontInfo(Path.Combine("/usr/share/fonts/truetype/dejavu", file)));
+            FontTests.Install("DejaVuSans.ttf", "DejaVuSerif.ttf");
         }
 
         public void Dispose()
