@@ -306,6 +306,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			//Import all image that are referenced by this style			
 			foreach (ThemeStyleState imgData in theStyle.States)
 			{
+				// A state without an image has nothing to copy.
+				if (string.IsNullOrEmpty(imgData.ImageFilename))
+					continue;
 				//Check to see if this image has already been copied; if so reuse it
 				if (CopiedImageNames.ContainsKey(imgData.ImageFilename))
 				{
