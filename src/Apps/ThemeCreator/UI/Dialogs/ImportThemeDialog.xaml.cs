@@ -198,17 +198,19 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
         {
             // Runs on the worker thread. DoWorkEventArgs is passed through so the import can see a
             // cancel request; RunWorkerCompleted reports Cancelled only if the import sets
-            // e.Cancel.
-            importVM.refApp.CurrentTheme = importVM.ImportThemeToWorkingDirectory(Settings.Default.ImportCompiledThemeFilepath, Settings.Default.ImportThemeWorkingDirectory, e);
+            // e.Cancel. The theme is handed to RunWorkerCompleted as the result.
+            e.Result = importVM.ImportThemeToWorkingDirectory(Settings.Default.ImportCompiledThemeFilepath, Settings.Default.ImportThemeWorkingDirectory, e);
         }
         private void ImportThemeWorkerComplete(object Sender, RunWorkerCompletedEventArgs e)
         {
-            // Runs back on the UI thread. A cancelled import or a null theme leaves the dialog
-            // open with DialogResult unset.
-            if (!e.Cancelled)
+            // Runs back on the UI thread. A failed or cancelled import, or one that gives no theme,
+            // leaves the open project as it was and the dialog open with DialogResult unset.
+            if (e.Error == null && !e.Cancelled)
             {
-                if (importVM.refApp.CurrentTheme != null)
+                if (e.Result != null)
                 {
+                    importVM.refApp.CurrentTheme = (Model.Theme)e.Result;
+
                     // Builds the project path from a folder named after the theme. Example:
                     // working folder C:\Work and theme name Lobby give C:\Work\Lobby\Lobby.sgproj.
                     var sProject = string.Format("{0}\\{1}\\{1}.sgproj",
