@@ -40,9 +40,11 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
 
         /// <summary>
         /// Rebuilds the list from the theme's styles, ordered by id. With no theme the list is empty.
+        /// A style that had a row keeps its marks of an open document, since documents can stay open.
         /// </summary>
         public void UpdateStyles()
         {
+            List<Style> oldRows = Styles.ToList();
             Styles.Clear();
 
             Theme theme = CoreDataSingleton.Instance.ThemeContext;
@@ -50,7 +52,9 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
             {
                 foreach (ThemeStyle themeStyle in theme.Styles.OrderBy(s => s.UIDAttribute))
                 {
-                    Styles.Add(new Style { refStyle = themeStyle, IsReferenced = theme.IsStyleInUse(themeStyle.UIDAttribute) });
+                    Style oldRow = oldRows.FirstOrDefault(row => row.refStyle == themeStyle);
+                    Styles.Add(new Style { refStyle = themeStyle, IsReferenced = theme.IsStyleInUse(themeStyle.UIDAttribute),
+                                           IsStyleInUse = oldRow != null && oldRow.IsStyleInUse, IsStyleOpened = oldRow != null && oldRow.IsStyleOpened });
                 }
             }
 
