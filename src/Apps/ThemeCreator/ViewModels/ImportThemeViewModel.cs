@@ -112,7 +112,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             this.RaisePropertyChanged("ProjectName");
         }
 
-        public Theme ImportThemeToWorkingDirectory(string themepath, string destworkpath, DoWorkEventArgs args)
+        public Theme ImportThemeToWorkingDirectory(string themepath, string destworkpath, BackgroundWorker worker, DoWorkEventArgs args)
         {
             projectPath = destworkpath + "\\" + ProjectName;
 
@@ -123,6 +123,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 
             while (state != ImportStates.TERMINATE)
             {
+                args.Cancel = worker.CancellationPending;
                 if (args.Cancel) break;
 
                 OverallProgress = (uint)((int)state * 100 / (int)ImportStates.COMPLETE);

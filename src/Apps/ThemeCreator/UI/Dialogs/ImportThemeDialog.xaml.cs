@@ -72,7 +72,12 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 
         private void OnCancel(object sender, RoutedEventArgs e)
         {
-            worker.CancelAsync();
+            // During an import the request stops it before its next step; otherwise the dialog
+            // closes without importing.
+            if (worker.IsBusy)
+                worker.CancelAsync();
+            else
+                Close();
         }
 
         private void FilePathDragEnter(object sender, DragEventArgs e)
@@ -129,9 +134,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
                 StringCollection files = dataObject.GetFileDropList();
                 if (files.Count > 0)
                 {
-                    // Takes the parent of the first dropped item. Dropping the folder C:\A\B gives
-                    // C:\A.
-                    thisTextBox.Text =Path.GetDirectoryName(files[0]);
+                    // A dropped folder is taken as it is; a dropped file gives its folder.
+                    thisTextBox.Text = Directory.Exists(files[0]) ? files[0] : Path.GetDirectoryName(files[0]);
                 }
                 else
                 {
@@ -196,10 +200,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
         }
         private void ImportThemeWorker(Object Sender, DoWorkEventArgs e)
         {
-            // Runs on the worker thread. DoWorkEventArgs is passed through so the import can see a
-            // cancel request; RunWorkerCompleted reports Cancelled only if the import sets
-            // e.Cancel. The theme is handed to RunWorkerCompleted as the result.
-            e.Result = importVM.ImportThemeToWorkingDirectory(Settings.Default.ImportCompiledThemeFilepath, Settings.Default.ImportThemeWorkingDirectory, e);
+            // Runs on the worker thread. The worker is passed through so the import can see a
+            // cancel request; it then sets e.Cancel, so RunWorkerCompleted reports Cancelled. The
+            // theme is handed to RunWorkerCompleted as the result.
+            e.Result = importVM.ImportThemeToWorkingDirectory(Settings.Default.ImportCompiledThemeFilepath, Settings.Default.ImportThemeWorkingDirectory, worker, e);
         }
         private void ImportThemeWorkerComplete(object Sender, RunWorkerCompletedEventArgs e)
         {
