@@ -301,12 +301,13 @@ namespace Zenvatix.Apps.ThemeCreator
             ((ImportThemeViewModel)dlg.DataContext).refApp = appVM;   // Prepare the DataContext so that it has a reference to the current ApplicationViewModel
             dlg.Owner = this;
 
-            // The watcher is paused before the dialog can change the project.
+            // The watcher is paused before the dialog can change the project, and follows the open
+            // project however the dialog ends.
             imagesUserControl.StopWatching();
 
             // Display the Import Theme dialog
-            if (dlg.ShowDialog().Value)
-                imagesUserControl.StartWatching();
+            dlg.ShowDialog();
+            imagesUserControl.StartWatching();
         }
 
         void OnCompileHandler(bool saveOnComplete)
@@ -366,6 +367,10 @@ namespace Zenvatix.Apps.ThemeCreator
             {
                 OpenThemeFile(dlg.FileName);
             }
+            else
+            {
+                imagesUserControl.StartWatching();
+            }
         }
 
         private void OpenThemeFile(string filepath)
@@ -374,19 +379,16 @@ namespace Zenvatix.Apps.ThemeCreator
 
             try
             {
-                // Exceptions from opening are swallowed, and watching restarts only when the
-                // open reports success.
-                var opened = viewModel.OpenProject(filepath, false);
-                if (opened)
-                {
-                    // Start Watching NEW active Project's images
-                    imagesUserControl.StartWatching();
-                }
+                // Exceptions from opening are swallowed.
+                viewModel.OpenProject(filepath, false);
             }
             catch (Exception)
             {
                 // Otherwise ignore.
             }
+
+            // Start watching the open project's images, the new one or, if the open failed, the old.
+            imagesUserControl.StartWatching();
         }
 
         /// <summary>

@@ -180,11 +180,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 // Throw a switch off here to disable any active image watchers...
                 CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageWatcherEvent>().Publish(false);
                 
-                if (OpenProject(strFilepath))
-                {
-                    // ... and back on here to re-enable the image watchers
-                    CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageWatcherEvent>().Publish(true);
-                }
+                OpenProject(strFilepath);
+
+                // ... and back on here, whether or not it opened, to follow the open project
+                CoreDataSingleton.Instance.EventAggregator.GetEvent<ImageWatcherEvent>().Publish(true);
             }
         }
 
