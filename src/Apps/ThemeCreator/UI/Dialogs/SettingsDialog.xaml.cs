@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using Zenvatix.Apps.ThemeCreator.ViewModels;
@@ -17,10 +18,17 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 
 		private void OnSettingsSave(object sender, RoutedEventArgs e)
 		{
-			// Save persists everything in Settings.Default; closing without this button writes
-			// nothing from here.
+			// Save persists everything in Settings.Default and closes the dialog.
 			Settings.Default.Save();
-			Close();
+			DialogResult = true;
+		}
+
+		protected override void OnClosed(EventArgs e)
+		{
+			// Closing without Save puts the settings back to their stored values.
+			if (DialogResult != true)
+				Settings.Default.Reload();
+			base.OnClosed(e);
 		}
 
 		private void OnBrowseSDKLocation(object sender, RoutedEventArgs e)
