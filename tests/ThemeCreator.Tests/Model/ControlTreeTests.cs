@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -10,26 +11,38 @@ namespace ThemeCreator.Tests.Model
     /// The controls tree's commands: pasting and removing styles in a slot, and updating a
     /// control's structure to the installed one.
     /// </summary>
-    public class ControlTreeTests
+    public class ControlTreeTests : IDisposable
     {
-        static ThemeStyle NewStyle(Theme theme, uint id) => new ThemeStyle(theme) { UIDAttribute = id, NameAttribute = "S" + id };
+        readonly Theme theme = new Theme();
+        readonly Theme oldTheme = CoreDataSingleton.Instance.ThemeContext;
+
+        public ControlTreeTests() => CoreDataSingleton.Instance.ThemeContext = theme;
+
+        public void Dispose() => CoreDataSingleton.Instance.ThemeContext = oldTheme;
+
+        ThemeStyle NewStyle(uint id)
+        {
+            var style = new ThemeStyle(theme) { UIDAttribute = id, NameAttribute = "S" + id };
+            theme.AddStyle(style);
+            return style;
+        }
 
         [Fact]
         public void PasteAddsEachIdOnceAndKeepsOrSetsTheDefault()
         {
-            var theme = new Theme();
             var slot = new ControlStyle(null) { refStyle = new ThemeControlStyle("button") };
-            ThemeStyle s7 = NewStyle(theme, 7), s8 = NewStyle(theme, 8);
+            ThemeStyle s7 = NewStyle(7), s8 = NewStyle(8);
 
-            slot.PasteStyles(new List<ThemeStyle> { s7, s8, s7 });
+            // The clipboard hands back a copy of style 7; the slot links the theme's own.
+            slot.PasteStyles(new List<ThemeStyle> { new ThemeStyle(theme) { UIDAttribute = 7 }, s8, s7 });
             slot.PasteStyles(new List<ThemeStyle> { s8 });
             Assert.Equal(new uint[] { 7, 8 }, slot.refStyle.StyleIDs);
-            Assert.Equal(new uint[] { 7, 8 }, slot.AssociatedStyles.Select(a => a.StyleID));
+            Assert.Equal(new[] { s7, s8 }, slot.AssociatedStyles.Select(a => a.refStyle));
             Assert.Equal(new[] { true, false }, slot.AssociatedStyles.Select(a => a.IsDefault));
 
             // Set Default then a paste of another style: the chosen default stays.
             slot.AssociatedStyles[1].SetDefaultCommand.Execute(null);
-            slot.PasteStyles(new List<ThemeStyle> { NewStyle(theme, 9) });
+            slot.PasteStyles(new List<ThemeStyle> { NewStyle(9) });
             Assert.Equal(8u, slot.refStyle.DefaultStyleID);
             Assert.False(slot.AssociatedStyles[1].SetDefaultCommand.CanExecute(null));
         }
@@ -37,9 +50,8 @@ namespace ThemeCreator.Tests.Model
         [Fact]
         public void RemovingTheDefaultMovesItToTheFirstRemainingId()
         {
-            var theme = new Theme();
             var slot = new ControlStyle(null) { refStyle = new ThemeControlStyle("button") };
-            slot.PasteStyles(new List<ThemeStyle> { NewStyle(theme, 7), NewStyle(theme, 8), NewStyle(theme, 9) });
+            slot.PasteStyles(new List<ThemeStyle> { NewStyle(7), NewStyle(8), NewStyle(9) });
             slot.AssociatedStyles[1].SetDefaultCommand.Execute(null);
 
             slot.AssociatedStyles[1].RemoveCommand.Execute(null);

@@ -49,7 +49,7 @@ namespace ThemeCreator.Tests.Model
             theme.AddStyle(new ThemeStyle(theme) { UIDAttribute = 8, NameAttribute = "Blue" });
             var text = new ThemeControlStyle("text") { TitleAttribute = "Text" };
             text.StyleIDs.AddRange(new uint[] { 7, 8, 7 });
-            var old = new ThemeControlStyle("button") { TitleAttribute = "Button" };
+            var old = new ThemeControlStyle("button") { TitleAttribute = "Button", DefaultStyleID = 7 };
             old.StyleIDs.Add(7);
             theme.Controls.Add(new ThemeControl { NameAttribute = "Label", CategoryAttribute = "Text", ControlStyles = { text } });
             theme.Controls.Add(new ThemeControl { NameAttribute = "Old Button", CategoryAttribute = "Deprecated", ControlStyles = { old } });
@@ -65,6 +65,9 @@ namespace ThemeCreator.Tests.Model
             Assert.Equal(new uint[] { 99 }, theme.Controls[0].ControlStyles[0].StyleIDs);
             Assert.Equal(new uint[] { 8 }, text.StyleIDs);
             Assert.Empty(old.StyleIDs);
+            // A slot whose default was style 7 takes its first remaining id, an emptied slot 0.
+            Assert.Equal(99u, theme.Controls[0].ControlStyles[0].DefaultStyleID);
+            Assert.Equal(0u, old.DefaultStyleID);
             Assert.False(theme.IsStyleInUse(7));
         }
     }

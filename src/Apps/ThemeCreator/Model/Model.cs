@@ -512,9 +512,10 @@ namespace Zenvatix.Apps.ThemeCreator.Model
             {
                 foreach (ThemeControlStyle tcs in tc.ControlStyles)
                 {
-                    // RemoveAll drops every duplicate of the ID. DefaultStyleID is left as it is,
-                    // even if it pointed at this style.
-                    tcs.StyleIDs.RemoveAll(delegate(uint item) { return item == styleID; });
+                    // RemoveAll drops every duplicate of the ID, and a slot that lost it re-chooses
+                    // its default as single removal does.
+                    if (tcs.StyleIDs.RemoveAll(delegate(uint item) { return item == styleID; }) > 0)
+                        tcs.ResetDefaultStyle();
                 }
             }
         }

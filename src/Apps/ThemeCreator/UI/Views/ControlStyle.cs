@@ -143,14 +143,16 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
         }
         /// <summary>
         /// Styles whose UID is already in the group are skipped, so pasting the same list twice
-        /// adds nothing. Each added style gets its own RefreshStyleEvent.
+        /// adds nothing. The clipboard hands back copies, so each added entry links the theme's own
+        /// style with that UID, and gets its own RefreshStyleEvent.
         /// </summary>
         public void PasteStyles(List<ThemeStyle> styleList)
         {
-            foreach (var themeStyle in styleList)
+            foreach (var pastedStyle in styleList)
             {
-                if (refStyle.ContainsStyleByID(themeStyle.UIDAttribute) == false)
+                if (refStyle.ContainsStyleByID(pastedStyle.UIDAttribute) == false)
                 {
+                    ThemeStyle themeStyle = CoreDataSingleton.Instance.ThemeContext.GetStyleByID(pastedStyle.UIDAttribute);
                     refStyle.AddStyleByID(themeStyle.UIDAttribute);
                     AssociatedStyle newStyle = new AssociatedStyle();
                     newStyle.Parent = this;
@@ -170,13 +172,17 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
 
         public DelegateCommand RemoveAllCommand { get; set; }
         /// <summary>
-        /// Clears model and view list together; no RefreshStyleEvent is published here, unlike
-        /// single removal.
+        /// Clears model and view list together, resets the emptied group's default, and publishes
+        /// a RefreshStyleEvent for each removed style, as single removal does.
         /// </summary>
         private void RemoveAllExecute(object sender)
         {
             refStyle.RemoveAllStyles();
+            refStyle.ResetDefaultStyle();
+            List<AssociatedStyle> removed = AssociatedStyles.ToList();
             AssociatedStyles.Clear();
+            foreach (AssociatedStyle style in removed)
+                CoreDataSingleton.Instance.EventAggregator.GetEvent<Events.RefreshStyleEvent>().Publish(style.refStyle);
         }
         private bool RemoveAllCanExecute(object sender)
         {

@@ -254,6 +254,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
                             CoreDataSingleton.Instance.EventAggregator.GetEvent<RefreshStyleEvent>().Publish(item.refStyle);
                              item = cStyle.AssociatedStyles.FirstOrDefault(item2 => item2.StyleID == styleID);
                         }
+                        // The theme has re-chosen the slot's default.
+                        cStyle.RefreshStyleProperties();
                     }
                 }
             }
@@ -511,11 +513,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
 
         private void CtrlDExecute(object sender)
         {
-            // The sender is expected to be the ApplicationViewModel, and the selection is read
-            // from the focused ControlsTreeView, which need not be this instance.
-            ApplicationViewModel viewmodel = (sender as ApplicationViewModel);
-
-            object selItem = (viewmodel.CurrentFocus as ControlsTreeView).controlsList.SelectedItem;
+            // The key binding sits on this tree, so the selection is read from it.
+            object selItem = controlsList.SelectedItem;
             // Only a selected AssociatedStyle becomes the default; any other selection does
             // nothing.
             if (selItem is AssociatedStyle)
