@@ -611,6 +611,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             {
                 refStyle.ReorderState(dropInfo.DragInfo.SourceIndex, dropInfo.InsertIndex);
                 RebuildStates();
+                Refresh();
             }
             else if (dropInfo.Data is ProjectImage || dropInfo.Data is List<ProjectImage>)
             {
@@ -640,6 +641,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                     refStyle.AddStatesFromProjectImagesAtIndex(ImageFilenames, dropInfo.InsertIndex);
 
                 RebuildStates();
+                Refresh();
             }
         }
         #endregion
