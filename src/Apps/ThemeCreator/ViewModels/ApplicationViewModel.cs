@@ -1133,6 +1133,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         public void GlobalReplaceFontFamily(string from, string to)
         {
             CurrentTheme.GlobalReplaceFontFamily(from, to);
+            UpdateAllDocuments();
         }
         
 #region GUI Update Functions
