@@ -909,8 +909,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         }
 
         /// <summary>
-        /// If the read fails, CurrentTheme keeps the previously loaded theme. The version checks
-        /// and metadata update below then act on that older theme using the new filepath.
+        /// If the read fails, CurrentTheme keeps the previously loaded theme. The version checks,
+        /// metadata update and fingerprint below act only on a theme just read, so the older one
+        /// keeps its metadata and its unsaved changes.
         /// </summary>
         public bool OpenProject(string filepath, bool bFailSilently = false)
         {
@@ -956,7 +957,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             }
 
             // If we did (successfully) open a project, display a warning if it was created in an older version of TC
-            if (CurrentTheme != null)
+            if (CurrentTheme != null && CurrentTheme == newTheme)
             {
                 string lastSavedByVersion = (CurrentTheme.Metadata == null ? "0.0.0.0" : CurrentTheme.Metadata.LastSavedByAppVersion);
 
@@ -991,7 +992,8 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             RefreshWorkspace(true);
 
             // So we can track if the project has unsaved changes on close
-            _oldFingerprint.Assign(new ThemeFingerprint(CurrentTheme));
+            if (CurrentTheme == newTheme)
+                _oldFingerprint.Assign(new ThemeFingerprint(CurrentTheme));
 
             return bOk;
         }
