@@ -306,6 +306,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                         writer.Close();
                     }
                     CoreDataSingleton.Instance.EventAggregator.GetEvent<CompilationFailedEvent>().Publish(e.Message);
+                    return false;
                 }
             }
             return true;
