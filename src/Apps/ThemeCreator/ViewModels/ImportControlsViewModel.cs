@@ -256,9 +256,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 										CopiedStyleIDs.Add(copiedStyleID, 0);
 									}
 								}
-								// Appends the mapped ID even when it is 0, the marker for a style
-								// that could not be found.
-								destStyleEntity.StyleIDs.Add(CopiedStyleIDs[copiedStyleID]);
+								// A mapped ID of 0 marks a style that could not be found, and is
+								// not appended.
+								if (CopiedStyleIDs[copiedStyleID] != 0)
+									destStyleEntity.StyleIDs.Add(CopiedStyleIDs[copiedStyleID]);
 							}
 							// The default is remapped only when its ID was among the styles
 							// imported above. Otherwise the destination keeps its own default.
