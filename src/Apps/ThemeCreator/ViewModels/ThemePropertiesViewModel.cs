@@ -213,10 +213,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         {
             var colorDialog = new ColourPickerDialog();
 
-            // The mouse position is taken relative to the main window and then used as window
-            // Top/Left, which are screen coordinates; the two match only when the main window sits
-            // at the screen origin.
+            // The mouse position is taken relative to the main window and then turned into the
+            // screen coordinates, in device-independent units, that window Top/Left take.
             Point point = Mouse.GetPosition(Application.Current.MainWindow); // Want mouse position of app the dialog belongs to
+            point = PresentationSource.FromVisual(Application.Current.MainWindow).CompositionTarget.TransformFromDevice.Transform(Application.Current.MainWindow.PointToScreen(point));
             colorDialog.Top = point.Y; // place near mouse position
             colorDialog.Left = point.X; // as well
 
