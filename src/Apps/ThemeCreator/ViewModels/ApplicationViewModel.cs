@@ -703,8 +703,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             
             // Tell the ImageList that a style is closed and clear in use or open flags...
             List<ThemeStyleState> sList = doc.refStyle.States;
-            // Once set, this flag stays true for every later state in the loop, so one shared
-            // state stops the flags being cleared for all the states after it.
+            // Set for a state that another open document also holds; it is reset for each state.
             bool flagUnique = false;
             bool noOtherStyleEditingDocuments = false;
 
@@ -715,6 +714,8 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 {
                     foreach (ThemeStyleState themeState in sList)
                     {
+                        flagUnique = false;
+
                         // Is this state also held by another open style document
                         foreach (StyleDocumentViewModel stDocViewModel in EditingStyles)
                         {
