@@ -770,6 +770,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 
                 Process process = new Process() { StartInfo = procStartInfo };
                 process.Start();
+                // Standard output is drained and dropped in the background, so a full pipe cannot
+                // stall the compiler.
+                process.BeginOutputReadLine();
                 // The method waits here until the compiler closes stderr. Failure is judged only
                 // by the text: any "Error" substring fails the build, while a "Warning" is
                 // reported but the build continues.
