@@ -337,7 +337,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 
                             CurrentTask = String.Format("Writing Image ({0}/{1})", k, imageCount);
                             this.RaisePropertyChanged("CurrentTask");
-                            TaskProgress = (k * 100 / imageCount);
+                            TaskProgress = (k * 100 / Math.Max(imageCount, 1));
                             this.RaisePropertyChanged("TaskProgress");
                         }
 
