@@ -949,7 +949,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                             // The archive is named after the theme, so theme names must be valid
                             // in a file name. The same name is used for the XML entry and for the
                             // deployed copy.
-                            var zipResult = new ZipOutputStream(File.Create(curFolder + "\\Output\\" + refApp.CurrentTheme.Name + ".core3_theme"));
+                            // The using declaration also closes the archive, and its file, when
+                            // adding a file throws.
+                            using var zipResult = new ZipOutputStream(File.Create(curFolder + "\\Output\\" + refApp.CurrentTheme.Name + ".core3_theme"));
                             zipResult.SetLevel(3);
                             int addFailCount = 0;
                             // Only the XML and the two SWF libraries count as required. If any of
