@@ -734,8 +734,8 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             try
             {
                 // The AS3 source is written to a file first, because the compiler is given a file
-                // path, not source text.
-                StreamWriter file = new StreamWriter(srcFilename);
+                // path, not source text. The using declaration closes the file if the write throws.
+                using StreamWriter file = new StreamWriter(srcFilename);
                 file.Write(sourceAS3);
                 file.Close();
 
