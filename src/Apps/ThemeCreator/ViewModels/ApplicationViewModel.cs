@@ -1707,7 +1707,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         /// <summary>
         /// The version text is read from standard error, where this command writes it. The result
         /// is null if java cannot be started, and the call waits until the process closes its error
-        /// stream.
+        /// stream and exits; the process is then released.
         /// </summary>
         public string GetJavaVersionInformation()
         {
@@ -1721,9 +1721,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
 
-                Process process = new Process() { StartInfo = startInfo };
+                using Process process = new Process() { StartInfo = startInfo };
                 process.Start();
                 strOut = process.StandardError.ReadToEnd();
+                process.WaitForExit();
             }
             catch
             {
