@@ -885,11 +885,12 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 // The context path is set before saving because the save needs a project location.
                 // If the save throws, the path is reset and the theme replaced with an empty one.
                 CoreDataSingleton.Instance.ThemeContextFilePath = filepath;
-                // A save that returns false without throwing still leaves ret true and records
-                // filepath as the last project.
-                SaveAsProject(filepath);
+                // A save that returns false without throwing (a failed write, or the demo block)
+                // makes ret false. The new theme stays loaded, so filepath is still recorded as the
+                // last project, which keeps a later Save off the previous project's file.
+                ret = SaveAsProject(filepath);
 
-                // This project is valid - so set it as the most recent
+                // This project is the one loaded - so set it as the most recent
                 Settings.Default.LastProjectFilepath = filepath;
                 Settings.Default.Save();
             }
