@@ -181,6 +181,21 @@ namespace ThemeCreator.Tests.Model
         }
 
         [Fact]
+        public void ImportReadsXmlWithoutWhitespaceAndSkipsDefaultStyles()
+        {
+            string xml = Path.Combine(dir, "Compact.xml");
+            File.WriteAllText(xml, "<Theme><Description/><Name>Blue</Name><DefaultStyles><Style uid=\"1\"/></DefaultStyles>" +
+                "<Styles><Style uid=\"7\"><Font><Name>DejaVu Sans</Name><Size>14</Size><IsBold>true</IsBold></Font></Style></Styles>" +
+                "<ImageIdPrefix>Lib_</ImageIdPrefix></Theme>");
+
+            Theme read = new ThemeXmlReader().ReadTheme(xml, new CrestronThemeFontInfo(), null);
+
+            Assert.Equal(("Blue", "Lib_"), (read.Name, read.ImageIdPrefix));
+            ThemeFontStyle font = read.Styles.Single().Font;
+            Assert.Equal(("DejaVu Sans", 14u, true), (font.Name, font.Size, font.IsBold));
+        }
+
+        [Fact]
         public void FontScriptSubstitutesAMissingFamilyOnlyWithAnInstalledOne()
         {
             Theme theme = CompiledTheme();

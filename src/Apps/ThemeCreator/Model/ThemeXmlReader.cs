@@ -85,47 +85,48 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "themeid")
-              theme.ThemeId = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.ThemeId = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "name")
-              theme.Name = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Name = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "description")
-              theme.Description = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Description = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "themegroup")
             {
               // The group read from the file is always stored with this label in front, so an
               // imported theme shows apart from other groups.
-              theme.ThemeGroup = "Imported Theme: " + (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.ThemeGroup = "Imported Theme: " + (string)ReadValue(typeof(string));
             }
             else if (rdr.Name.ToLower() == "isswitchable")
-              theme.IsSwitchable = (bool)rdr.ReadElementContentAs(typeof(bool), null);
+              theme.IsSwitchable = (bool)ReadValue(typeof(bool));
             else if (rdr.Name.ToLower() == "version")
-              theme.Version = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              theme.Version = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "createdbyapp")
-              theme.Metadata.OriginalSourceApp = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Metadata.OriginalSourceApp = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "createdbyappversion")
-              theme.Metadata.OriginalSourceAppVersion = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Metadata.OriginalSourceAppVersion = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "savedbyapp")
-              theme.Metadata.LastSavedByApp = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Metadata.LastSavedByApp = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "savedbyappversion")
-              theme.Metadata.LastSavedByAppVersion = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.Metadata.LastSavedByAppVersion = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "designstudioversion")
-              theme.DesignStudioVersion = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.DesignStudioVersion = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "themeeditorversion")
-              theme.ThemeEditorVersion = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              theme.ThemeEditorVersion = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "compiledate")
-              theme.CompileDate = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.CompileDate = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "previewimage")
-              theme.PreviewImageFilename = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.PreviewImageFilename = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "fonts")
               b = ParseFontsEntity();
             else if (rdr.Name.ToLower() == "imageidprefix")
-              theme.ImageIdPrefix = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.ImageIdPrefix = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "images")
               b = ParseImagesEntity(theme.Images);
             else if (rdr.Name.ToLower() == "categorylist")
               b = ParseCategoryListEntity(null, "categorylist");
             else if (rdr.Name.ToLower() == "defaultstyles")
             {
+              ParseAndDiscardEntity("defaultstyles");
             }
             else if (rdr.Name.ToLower() == "controlstyles")
               b = ParseControlStylesCollection(theme.Controls);
@@ -154,6 +155,21 @@ namespace Zenvatix.Apps.ThemeCreator.Model
 
       return b;
 
+    }
+
+    /// <summary>
+    /// Reads a value element's content as ReadElementContentAs does, but leaves the reader on the
+    /// element's closing tag (or on the element itself when it is empty), where the loops below
+    /// read on from. ReadElementContentAs would move onto the next node, and the loop's Read would
+    /// then skip it when no whitespace came between.
+    /// </summary>
+    private object ReadValue(Type type)
+    {
+      using (XmlReader value = rdr.ReadSubtree())
+      {
+        value.Read();
+        return value.ReadElementContentAs(type, null);
+      }
     }
 
     /// <summary>
@@ -238,7 +254,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "path")
-              theme.ImportFontSWF = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.ImportFontSWF = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "fontclasses")
               ParseFontsLibraryFontClassesEntity();
             else
@@ -346,7 +362,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "path")
-              theme.ImportImageSWF = (string)rdr.ReadElementContentAs(typeof(string), null);
+              theme.ImportImageSWF = (string)ReadValue(typeof(string));
             else
               throw new Exception("XML Image - Unhandled entity:" + rdr.Name);
             break;
@@ -440,7 +456,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "styleid")
-              _ = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              _ = (uint)ReadValue(typeof(uint));
             else
               throw new Exception("XML StylesByCategory - Unknown Element: " + rdr.Name);
             break;
@@ -555,9 +571,9 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "styleid")
-              style.AddStyleByID((uint)rdr.ReadElementContentAs(typeof(uint), null));
+              style.AddStyleByID((uint)ReadValue(typeof(uint)));
             else if (rdr.Name.ToLower() == "defaultid")
-              style.DefaultStyleID = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              style.DefaultStyleID = (uint)ReadValue(typeof(uint));
             else
               throw new Exception("XML Control Style Ref - Unhandled entity:" + rdr.Name);
             break;
@@ -776,7 +792,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
               refImageID.refState = state;
 
               // Add Theme's 'Image ID Prefix'  
-              refImageID.className = theme.ImageIdPrefix + (string)rdr.ReadElementContentAs(typeof(string), null);
+              refImageID.className = theme.ImageIdPrefix + (string)ReadValue(typeof(string));
               if (imgClassList != null)
                 imgClassList.Add(refImageID);
             }
@@ -823,27 +839,27 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "name")
-              font.Name = (string)rdr.ReadElementContentAs(typeof(string), null);
+              font.Name = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "isbold")
-              font.IsBold = bool.Parse((string)rdr.ReadElementContentAs(typeof(string), null));
+              font.IsBold = bool.Parse((string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "isitalic")
-              font.IsItalic = bool.Parse((string)rdr.ReadElementContentAs(typeof(string), null));
+              font.IsItalic = bool.Parse((string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "size")
-              font.Size = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              font.Size = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "color")
-              font.Colour = (string)rdr.ReadElementContentAs(typeof(string), null);
+              font.Colour = (string)ReadValue(typeof(string));
             else if (rdr.Name.ToLower() == "horizontalalign")
-              font.HorizontalAlign = (ThemeFontStyle.HorzAlign)Enum.Parse(typeof(ThemeFontStyle.HorzAlign), (string)rdr.ReadElementContentAs(typeof(string), null));
+              font.HorizontalAlign = (ThemeFontStyle.HorzAlign)Enum.Parse(typeof(ThemeFontStyle.HorzAlign), (string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "verticalalign")
-              font.VerticalAlign = (ThemeFontStyle.VertAlign)Enum.Parse(typeof(ThemeFontStyle.VertAlign), (string)rdr.ReadElementContentAs(typeof(string), null));
+              font.VerticalAlign = (ThemeFontStyle.VertAlign)Enum.Parse(typeof(ThemeFontStyle.VertAlign), (string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "antialiasing")
-              font.AntiAliasing = (ThemeFontStyle.AntiAlias)Enum.Parse(typeof(ThemeFontStyle.AntiAlias), (string)rdr.ReadElementContentAs(typeof(string), null));
+              font.AntiAliasing = (ThemeFontStyle.AntiAlias)Enum.Parse(typeof(ThemeFontStyle.AntiAlias), (string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "orientation")
-              font.Orientation = (ThemeFontStyle.Orient)Enum.Parse(typeof(ThemeFontStyle.Orient), (string)rdr.ReadElementContentAs(typeof(string), null));
+              font.Orientation = (ThemeFontStyle.Orient)Enum.Parse(typeof(ThemeFontStyle.Orient), (string)ReadValue(typeof(string)));
             else if (rdr.Name.ToLower() == "rotation")
-              font.Rotation = (int)rdr.ReadElementContentAs(typeof(int), null);
+              font.Rotation = (int)ReadValue(typeof(int));
             else if (rdr.Name.ToLower() == "isunderline")
-              font.IsUnderline = bool.Parse((string)rdr.ReadElementContentAs(typeof(string), null));
+              font.IsUnderline = bool.Parse((string)ReadValue(typeof(string)));
             else
               throw new Exception("XML Font - Unhandled entity:" + rdr.Name);
             break;
@@ -927,13 +943,13 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "x1")
-              fillType.x1 = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              fillType.x1 = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "x2")
-              fillType.x2 = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              fillType.x2 = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "y1")
-              fillType.y1 = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              fillType.y1 = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "y2")
-              fillType.y2 = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              fillType.y2 = (uint)ReadValue(typeof(uint));
 
             else
               throw new Exception("XML FillType Nine Slice - Unhandled entity:" + rdr.Name);
@@ -970,13 +986,13 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "defaultheight")
-              scaling.DefaultHeight = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              scaling.DefaultHeight = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "defaultwidth")
-              scaling.DefaultWidth = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              scaling.DefaultWidth = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "maxheight")
-              scaling.MaxHeight = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              scaling.MaxHeight = (uint)ReadValue(typeof(uint));
             else if (rdr.Name.ToLower() == "maxwidth")
-              scaling.MaxWidth = (uint)rdr.ReadElementContentAs(typeof(uint), null);
+              scaling.MaxWidth = (uint)ReadValue(typeof(uint));
 
             else
               throw new Exception("XML Scaling Constraint - Unhandled entity:" + rdr.Name);
