@@ -74,8 +74,9 @@ namespace ThemeCreator.Tests.Model
             lost.StyleIDs.Add(7);
             mine.ControlStyles.Add(lost);
             var installed = new ThemeControl { NameAttribute = mine.NameAttribute, CategoryAttribute = "Buttons", IsInstalled = true };
-            installed.ControlStyles.Add(new ThemeControlStyle("button") { TitleAttribute = "Button" });
-            installed.ControlStyles.Add(new ThemeControlStyle("label") { TitleAttribute = "Label" });
+            // Ids held by the installed control itself do not carry over.
+            installed.ControlStyles.Add(new ThemeControlStyle("button") { TitleAttribute = "Button", StyleIDs = { 5 } });
+            installed.ControlStyles.Add(new ThemeControlStyle("label") { TitleAttribute = "Label", StyleIDs = { 8 }, DefaultStyleID = 8 });
             List<ThemeControl> installedControls = CoreDataSingleton.Instance.InstalledControls;
             installedControls.Add(installed);
             try
@@ -95,6 +96,7 @@ namespace ThemeCreator.Tests.Model
                 Assert.Equal(new uint[] { 7, 99 }, mine.ControlStyles[0].StyleIDs);
                 Assert.Equal(7u, mine.ControlStyles[0].DefaultStyleID);
                 Assert.Empty(mine.ControlStyles[1].StyleIDs);
+                Assert.Equal(0u, mine.ControlStyles[1].DefaultStyleID);
                 Assert.False(control.UpdateStructureCommand.CanExecute(null));
             }
             finally

@@ -758,10 +758,9 @@ namespace Zenvatix.Apps.ThemeCreator.Model
 
             foreach (ThemeControlStyle refStyle in reference.ControlStyles)
             {
-                // Cloning with true copies the reference's own IDs and default too. The theme's
-                // IDs below are appended to them, and the theme's default replaces the reference
-                // default.
-                ThemeControlStyle updatedStyle = refStyle.Clone(true);
+                // Cloning with false takes only the reference's entity and title; the IDs and
+                // default come from the theme's matching container below, or stay empty.
+                ThemeControlStyle updatedStyle = refStyle.Clone(false);
 
                 updatedStyle.IsConsistent = true;
 
