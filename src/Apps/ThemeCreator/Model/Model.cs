@@ -673,8 +673,9 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         }
 
         /// <summary>
-        /// Controls missing from the theme are added as the same instances, not copies, so they are
-        /// shared with refControls. Existing controls keep their own category unless it is null.
+        /// Controls missing from the theme are added as copies with empty slots, so the theme's edits
+        /// stay out of refControls and the next theme merged from them. Existing controls keep their
+        /// own category unless it is null.
         /// </summary>
         public void MergeInstalledControls(List<ThemeControl> refControls)
         {
@@ -684,7 +685,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 // Theme controls absent from refControls are not marked uninstalled here.
                 if (myControl == null)
                 {
-                    Controls.Add(theirControl);
+                    Controls.Add(theirControl.Clone(false));
                 }
                 else
                 {
