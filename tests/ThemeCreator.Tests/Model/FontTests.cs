@@ -74,6 +74,19 @@ namespace ThemeCreator.Tests.Model
         }
 
         [Fact]
+        public void SavedUnicodeRangesSurviveAnotherPopulate()
+        {
+            Theme theme = ThemeUsing("DejaVu Sans", "DejaVu Sans");
+            theme.FontManagement.FontNames.Add(new ThemeFontName { Name = "DejaVu Sans", IncludeUnicodeRange = { FontUnicodeLanguage.Cyrillic } });
+
+            ThemeFontReferenceCollection fonts = theme.EnumerateReferencedFontFamilies();
+            fonts.PopulateRequiredUnicodeRanges(theme);
+
+            Assert.Equal(new[] { FontUnicodeLanguage.Cyrillic }, fonts.GetFontByName("DejaVu Sans").IncludeUnicodeRange);
+            Assert.Equal(new[] { FontUnicodeLanguage.Cyrillic }, theme.FontManagement.GetFontByName("DejaVu Sans").IncludeUnicodeRange);
+        }
+
+        [Fact]
         public void UnicodeSetMergesLanguagesInOrder()
         {
             var set = new FontUnicodeSet(new() { FontUnicodeLanguage.Arabic, FontUnicodeLanguage.Hebrew, FontUnicodeLanguage.Cyrillic, FontUnicodeLanguage.Hebrew });

@@ -181,10 +181,10 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                     var font = this.GetFontByName(serializedFont.Name);
                     if (null != font)
                     {
-                        // The serialised list is assigned by reference, not copied, so this font
-                        // and theme.FontManagement share one list afterwards. Saved ranges replace
-                        // the defaults even if they include ranges the font no longer supports.
-                        font.IncludeUnicodeRange = serializedFont.IncludeUnicodeRange;
+                        // The serialised list is copied, so clearing this font's list on a later
+                        // call leaves theme.FontManagement's as saved. Saved ranges replace the
+                        // defaults even if they include ranges the font no longer supports.
+                        font.IncludeUnicodeRange = new List<FontUnicodeLanguage>(serializedFont.IncludeUnicodeRange);
                     }
                 }
             }
