@@ -62,6 +62,19 @@ namespace ThemeCreator.Tests.Model
         }
 
         [Fact]
+        public void ReaderAndWriterReportEachCallOnItsOwn()
+        {
+            var writer = new ThemeWriter();
+            var reader = new ThemeReader();
+            string path = Path.Combine(dir, "Blue.sgproj");
+
+            Assert.False(writer.Write(path, null, out _));
+            Assert.True(writer.Write(path, NewTheme(), out _));
+            Assert.False(reader.Read(Path.Combine(dir, "None.sgproj"), out _, out _));
+            Assert.True(reader.Read(path, out _, out string msg), msg);
+        }
+
+        [Fact]
         public void TemplateGivesStylesWithoutStatesOrId()
         {
             Theme theme = NewTheme();

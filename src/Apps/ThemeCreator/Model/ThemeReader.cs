@@ -12,8 +12,8 @@ namespace Zenvatix.Apps.ThemeCreator.Model
     public class ThemeReader
     {
         /// <summary>
-        /// Kept on the instance and never reset to true, so once one read fails, later reads on the
-        /// same reader also return false.
+        /// Kept on the instance and reset to true at the start of each read, so each read reports
+        /// only its own result.
         /// </summary>
         private bool bRet = true;
 
@@ -26,6 +26,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         /// <returns></returns>
         public bool Read(string filepath, out Theme theme, out string msg)
         {
+            bRet = true;
             // Built theme serializer
             XmlSerializer themeSerializer = new XmlSerializer(typeof(Theme));
 

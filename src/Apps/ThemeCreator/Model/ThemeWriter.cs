@@ -9,7 +9,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
     public class ThemeWriter
     {
         /// <summary>
-        /// Never reset to true, so after one failed write this instance keeps reporting failure.
+        /// Reset to true at the start of each write, so each write reports only its own result.
         /// </summary>
         private bool bRet = true;
 
@@ -22,6 +22,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         /// <returns></returns>
         public bool Write(string filepath, Theme theme, out string msg)
         {
+            bRet = true;
             // Built theme serializer
             XmlSerializer themeSerializer = new XmlSerializer(typeof(Theme));
 
