@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text;
 using Xunit;
 using Zenvatix.Apps.ThemeCreator.Model;
 using Zenvatix.Apps.ThemeCreator.Model.Fonts;
@@ -24,6 +25,32 @@ namespace ThemeCreator.Tests.Model
             installed.Families.Clear();
             foreach (string file in files)
                 installed.Add(new FontInfo(Path.Combine(FontDir, file)));
+        }
+
+        /// <summary>
+        /// Writes a TrueType file of an empty OS/2 table and a name table of the given records,
+        /// their text in ASCII for the Macintosh platform (1) and UTF-16 big-endian otherwise.
+        /// </summary>
+        static string FontFile(params (int platform, int language, int id, string text)[] names)
+        {
+            var font = new MemoryStream();
+            void Put(long value, int size) { for (int i = size - 1; i >= 0; i--) font.WriteByte((byte)(value >> (8 * i))); }
+            var strings = new MemoryStream();
+            foreach (int v in new[] { 1, 0, 2, 0, 0, 0 }) Put(v, 2);
+            font.Write(Encoding.ASCII.GetBytes("OS/2")); Put(0, 4); Put(44, 4); Put(78, 4);
+            font.Write(Encoding.ASCII.GetBytes("name")); Put(0, 4); Put(122, 4); Put(0, 4);
+            font.Write(new byte[78]);
+            foreach (int v in new[] { 0, names.Length, 6 + 12 * names.Length }) Put(v, 2);
+            foreach (var (platform, language, id, text) in names)
+            {
+                byte[] bytes = (platform == 1 ? Encoding.ASCII : Encoding.BigEndianUnicode).GetBytes(text);
+                foreach (long v in new[] { platform, platform == 3 ? 1 : 0, language, id, bytes.Length, strings.Length }) Put(v, 2);
+                strings.Write(bytes);
+            }
+            strings.WriteTo(font);
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, font.ToArray());
+            return file;
         }
 
         static Theme ThemeUsing(string styleFont, string stateFont)
@@ -84,6 +111,16 @@ namespace ThemeCreator.Tests.Model
 
             Assert.Equal(new[] { FontUnicodeLanguage.Cyrillic }, fonts.GetFontByName("DejaVu Sans").IncludeUnicodeRange);
             Assert.Equal(new[] { FontUnicodeLanguage.Cyrillic }, theme.FontManagement.GetFontByName("DejaVu Sans").IncludeUnicodeRange);
+        }
+
+        [Fact]
+        public void NamesAreReadFromUnicodeRecordsAndPastMacVariationNames()
+        {
+            string file = FontFile((0, 0, 1, "Test Sans"), (1, 0, 256, "Weight"), (3, 0x409, 2, "Bold"));
+            var font = new FontInfo(file);
+            File.Delete(file);
+
+            Assert.Equal(("Test Sans", "Bold"), (font.Family, font.SubFamily));
         }
 
         [Fact]

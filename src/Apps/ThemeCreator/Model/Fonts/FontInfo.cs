@@ -424,8 +424,8 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 			ttNTHeader.uStorageOffset = this.ReadUShort(fs);
 
 			ttRecord = new TT_NAME_RECORD();
-			// Records are sorted by name ID, so the loop stops after the first ID beyond
-			// SampleText (19).
+			// Records are sorted by platform before name ID, so a record with an ID beyond
+			// SampleText (19) is passed over and the next platform's records are still read.
 			for (int i = 0; i <= ttNTHeader.uNRCount; i++)
 			{
 				ttRecord.uPlatformID = (PlatformId)this.ReadUShort(fs);
@@ -437,7 +437,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 
 				if (ttRecord.uNameID > NameId.SampleText)
 				{
-					break;
+					continue;
 				}
 				long savePos = fs.Position;
 				// String offsets are relative to the storage area, which itself is relative to the
@@ -513,15 +513,15 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 		}
 
 		/// <summary>
-		/// Windows strings are UTF-16 big-endian. Mac strings are decoded as UTF-8, which matches
-		/// only for ASCII text.
+		/// Unicode and Windows strings are UTF-16 big-endian. Mac strings are decoded as UTF-8,
+		/// which matches only for ASCII text.
 		/// </summary>
 		private System.Text.Encoding CalcEncoding(PlatformId platId, ushort encId)
 		{
 			switch (platId)
 			{
 				case PlatformId.Unicode:
-					return Encoding.Unicode;
+					return Encoding.BigEndianUnicode;
 				case PlatformId.Macintosh:
 					return Encoding.UTF8;
 				case PlatformId.Windows:
