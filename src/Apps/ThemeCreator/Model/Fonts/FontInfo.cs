@@ -366,7 +366,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 
 					tblDir.Initialize();
 					// Each directory entry is 16 bytes: tag, checksum, offset, length.
-					for (int i = 0; i <= ttOffsetTable.uNumOfTables; i++)
+					for (int i = 0; i < ttOffsetTable.uNumOfTables; i++)
 					{
 						fs.Read(tblDir.szTag, 0, tblDir.szTag.Length);
 						tblDir.uCheckSum = this.ReadULong(fs);
@@ -426,7 +426,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 			ttRecord = new TT_NAME_RECORD();
 			// Records are sorted by platform before name ID, so a record with an ID beyond
 			// SampleText (19) is passed over and the next platform's records are still read.
-			for (int i = 0; i <= ttNTHeader.uNRCount; i++)
+			for (int i = 0; i < ttNTHeader.uNRCount; i++)
 			{
 				ttRecord.uPlatformID = (PlatformId)this.ReadUShort(fs);
 				ttRecord.uEncodingID = this.ReadUShort(fs);
