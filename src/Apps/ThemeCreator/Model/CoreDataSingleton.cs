@@ -19,13 +19,17 @@ namespace Zenvatix.Apps.ThemeCreator.Model {
         private IEventAggregator _eventAggregator = null;
         private static CoreDataSingleton _instance = null;
         private FontCollection _installedFonts = new FontCollection();
+        private Task _installedFontsBuild;
         public List<ThemeControl> InstalledControls = new List<ThemeControl>();
 
         /// <summary>
-        /// Generic List of available fonts on the local system
+        /// Generic List of available fonts on the local system. Waits for the background build to
+        /// end, so no reader sees the set while it is being filled.
         /// </summary>
         public FontCollection InstalledFonts {
             get {
+                // WaitAny, unlike Wait, does not rethrow a failed build's exception.
+                Task.WaitAny(_installedFontsBuild);
                 return _installedFonts;
             }
         }
@@ -157,7 +161,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model {
         /// Private CTor for Singleton framework, builds the list of installed fonts in the background.
         /// </summary>
         private CoreDataSingleton() {
-            var task = Task.Factory.StartNew(() => {
+            _installedFontsBuild = Task.Factory.StartNew(() => {
                 _installedFonts.BuildInstalledFonts();
             });
         }

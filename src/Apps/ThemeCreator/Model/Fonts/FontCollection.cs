@@ -19,7 +19,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 		{
 			get
 			{
-				// Built lazily once and cached; fonts added after the first read do not appear.
+				// Built lazily and cached until the next Add, so fonts added later still appear.
 				// With no families it stays null rather than an empty list.
 				if (familyList == null && Families.Count > 0)
 				{
@@ -43,7 +43,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 
 		public void BuildInstalledFonts()
 		{
-			// Rebuilds from the registry on every call; the cached FamilyList is not cleared here.
+			// Rebuilds from the registry on every call; each Add clears the cached FamilyList.
 			Families.Clear();
 			// Process all registry entries into FontName and FamilyName objects
 			IEnumerable<string> IEFontFileNames = from range in Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false).GetValueNames() select range;
@@ -68,6 +68,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 		///Add a FontInfo to a FontCollection.
 		public void Add(FontInfo font)
 		{
+			familyList = null;
 			// SortedSet.Add ignores a family whose name compares equal ignoring case, so the
 			// lookup below returns the existing instance.
 			Families.Add(new FontFamily(font.PreferredFamily));
