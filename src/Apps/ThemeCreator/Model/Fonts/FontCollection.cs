@@ -46,8 +46,9 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 			// Rebuilds from the registry on every call; each Add clears the cached FamilyList.
 			Families.Clear();
 			// Process all registry entries into FontName and FamilyName objects
-			IEnumerable<string> IEFontFileNames = from range in Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false).GetValueNames() select range;
-			IEnumerable<string> IEFontFileNamesMapped = from range in IEFontFileNames select (string)(Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Fonts")).GetValue(range);
+			Microsoft.Win32.RegistryKey fontsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false);
+			IEnumerable<string> IEFontFileNames = from range in fontsKey.GetValueNames() select range;
+			IEnumerable<string> IEFontFileNamesMapped = from range in IEFontFileNames select (string)fontsKey.GetValue(range);
 			// Only .ttf and .otf entries are kept; other registered file types are not parsed by
 			// FontInfo.
 			IEnumerable<string> IEFontFilteredMedia = from range in IEFontFileNamesMapped where range.ToString().ToLower().EndsWith(".ttf") || range.ToString().ToLower().EndsWith(".otf") select range; //Get only windows font file types, the rest are not valid. ie)Palylist  
@@ -64,6 +65,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 				FontInfo fontInfo = new FontInfo(fontFullName);
 				Add(fontInfo);
 			}
+			fontsKey.Close();
 		}
 		///Add a FontInfo to a FontCollection.
 		public void Add(FontInfo font)
