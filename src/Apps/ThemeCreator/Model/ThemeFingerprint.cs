@@ -154,6 +154,12 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 // serialise compare as unchanged.
                 Initialise();
             }
+            finally
+            {
+                // Closing the writer also closes the memory stream.
+                xmlTextWriter.Close();
+                sha256.Dispose();
+            }
         }
 
         #endregion // Private Methods
