@@ -168,7 +168,11 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Controls {
         private void OnColourPicker(object sender) {
             System.Windows.Media.Color selectedColor;
             ColourPickerDialog cpd = new ColourPickerDialog();
-            cpd.StartingColor = (System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#" + EditColour));
+            // The typed text may carry its own '#' or be no colour at all: the picker starts from
+            // its normalised AARRGGBB form, which is the red fallback for invalid text.
+            string hex = "";
+            NormaliseColour(EditColour, ref hex, true);
+            cpd.StartingColor = (System.Windows.Media.Color)(System.Windows.Media.ColorConverter.ConvertFromString("#" + hex));
             cpd.ShowDialog();
             if (cpd.DialogResult.GetValueOrDefault()) {
                 selectedColor = cpd.SelectedColor;
