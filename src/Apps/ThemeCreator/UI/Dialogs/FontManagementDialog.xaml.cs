@@ -31,6 +31,9 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 
 		private void OnReplaceFont(object sender, RoutedEventArgs e)
 		{
+			// With no row selected in fontList there is no font to replace.
+			if (fontList.SelectedItem == null) return;
+
 			var dlg = new FontPickerDialog();
 
 			dlg.Owner = this;
