@@ -192,9 +192,9 @@ namespace Zenvatix.Apps.ThemeCreator
                 switch (result)
                 {
                     case MessageButton.Yes:
-                        // Re-save the theme with the same path & file name
-                        var lastProjectPath = Settings.Default.LastProjectFilepath;
-                        ((ApplicationViewModel)DataContext).SaveAsProject(lastProjectPath, false);
+                        // Save as the Save command does: re-save with the same path & file name,
+                        // or go through Save As when the project has no file yet
+                        OnSaveHandler();
                         break;
 
                     case MessageButton.No:
