@@ -208,7 +208,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
         private void ImportThemeWorkerComplete(object Sender, RunWorkerCompletedEventArgs e)
         {
             // Runs back on the UI thread. A failed or cancelled import, or one that gives no theme,
-            // leaves the open project as it was and the dialog open with DialogResult unset.
+            // leaves the open project as it was and the dialog open with DialogResult unset. An
+            // import that threw is reported.
             if (e.Error == null && !e.Cancelled)
             {
                 if (e.Result != null)
@@ -236,6 +237,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
                     DialogResult = true;
                     Close();
                 }
+            }
+            else if (e.Error != null)
+            {
+                MessageBox.Show("The theme couldn't be imported:\n" + e.Error.Message, "Can't Import", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
         private void OnSetDefaultPath(object sender, RoutedEventArgs e)
