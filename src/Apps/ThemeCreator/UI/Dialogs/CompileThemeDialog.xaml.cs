@@ -30,10 +30,14 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 
 		/// <summary>
 		/// Closes after the worker finishes, whether compilation succeeded, failed or was
-		/// cancelled.
+		/// cancelled. A compilation that threw is reported first.
 		/// </summary>
 		void CompileThemeWorkerComplete(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+			{
+				MessageDialog.Show("Compilation Error", "The theme could not be compiled.", e.Error.Message, MessageIcon.Error, MessageButton.Ok);
+			}
 			this.Close();
 		}
 
