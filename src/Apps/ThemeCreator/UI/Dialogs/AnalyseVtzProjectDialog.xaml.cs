@@ -63,7 +63,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 			var dlg = new Microsoft.Win32.OpenFileDialog();
 			dlg.DefaultExt = sDefaultProjectExt;
 			dlg.Filter = sProjectFilter;
-			dlg.ShowDialog();
+			if (dlg.ShowDialog() == true)
+			{
+				ProjectPathTextBox.Text = dlg.FileName;
+			}
 		}
 
 		private void OnCancel(object sender, RoutedEventArgs e)
