@@ -1,11 +1,13 @@
 using System;
 using Xunit;
 using Zenvatix.Apps.ThemeCreator.Model;
+using Zenvatix.Apps.ThemeCreator.UI.Controls;
 
 namespace ThemeCreator.Tests.Model
 {
     /// <summary>
-    /// The style edits of the property grid, through the ThemeStyle changes its view model calls.
+    /// The style edits of the property grid, through the ThemeStyle changes its view model calls,
+    /// and the colour maths behind its colour field's picker.
     /// </summary>
     public class PropertyGridTests : IDisposable
     {
@@ -79,6 +81,16 @@ namespace ThemeCreator.Tests.Model
 
             ThemeStyleScaling size = red.ScalingConstraint;
             Assert.Equal((80u, 40u, 100u, 50u), (size.DefaultWidth, size.DefaultHeight, size.MaxWidth, size.MaxHeight));
+        }
+
+        [Fact]
+        public void ColourPickerReadsRedGreenBlueInTheUsualOrder()
+        {
+            // Green and blue differ, so swapping them would give hue 210.
+            HsvColour hsv = ColourUtilities.ConvertRgbToHsv(51, 153, 102);
+
+            Assert.Equal(150, hsv.H, 6);
+            Assert.Equal(0.6, hsv.V, 6);
         }
     }
 }

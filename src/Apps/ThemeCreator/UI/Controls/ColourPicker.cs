@@ -16,7 +16,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Controls {
     }
 
     internal static class ColourUtilities {
-        public static HsvColour ConvertRgbToHsv(int r, int b, int g) {
+        public static HsvColour ConvertRgbToHsv(int r, int g, int b) {
             double delta;
             double min;
             double h = 0, s, v;

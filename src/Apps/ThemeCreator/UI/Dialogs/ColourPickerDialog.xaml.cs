@@ -43,7 +43,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 			get { return SelectedColor; }
 			set
 			{
-				HsvColour hsv = ColourUtilities.ConvertRgbToHsv(value.R, value.B, value.G);
+				HsvColour hsv = ColourUtilities.ConvertRgbToHsv(value.R, value.G, value.B);
 				_hue = hsv.H;
 				_saturation = hsv.S;
 				_brightness = hsv.V;
