@@ -379,12 +379,12 @@ namespace Zenvatix.Apps.ThemeCreator
 
             try
             {
-                // Exceptions from opening are swallowed.
+                // Exceptions from opening are reported.
                 viewModel.OpenProject(filepath, false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Otherwise ignore.
+                MessageDialog.Show("Open Project Error", "Couldn't read the project file.", ex.Message, MessageIcon.Error);
             }
 
             // Start watching the open project's images, the new one or, if the open failed, the old.
