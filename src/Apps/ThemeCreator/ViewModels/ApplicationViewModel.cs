@@ -952,10 +952,12 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             }
             catch (Exception ex)
             {
-                // File failed to read - drop it out of the MRU
+                // File failed to read - drop it out of the MRU and say so
                 MRUManager.RemoveMRUEntry(filepath);
                 MRUManager.StoreMRU();
                 RaisePropertyChanged("MRUList");
+                if (bFailSilently == false)
+                    MessageDialog.Show("Open Project Error", "Couldn't read the project file.", ex.Message, MessageIcon.Error);
             }
 
             // If we did (successfully) open a project, display a warning if it was created in an older version of TC
