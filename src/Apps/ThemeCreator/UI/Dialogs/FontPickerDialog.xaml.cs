@@ -18,10 +18,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 		{
 			FontPickerViewModel vm = (FontPickerViewModel)this.DataContext;
 			// Every list item is cast to FontPickerEntry; the picked name is copied into the view
-			// model.
+			// model, and a cleared selection clears it.
 			FontPickerEntry sel = (FontPickerEntry)fontList.SelectedItem;
 
-			vm.SelectedFamily = sel.FontName;
+			vm.SelectedFamily = sel?.FontName;
 		}
 
 		// triggered when the 'Select' button is pressed
