@@ -382,9 +382,9 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
 
         public void DragOver(IDropInfo dropInfo)
         {
-            // && binds tighter than ||, so a single Style is accepted over any target, while a
-            // List<Style> needs a ControlStyle target.
-            if (dropInfo.Data is Style || dropInfo.Data is List<Style> && dropInfo.TargetItem is ControlStyle)
+            // A single Style or a List<Style> is accepted only over a ControlStyle target, the
+            // only one Drop pastes into.
+            if ((dropInfo.Data is Style || dropInfo.Data is List<Style>) && dropInfo.TargetItem is ControlStyle)
             {
                 dropInfo.Effects = DragDropEffects.Move;
             }
