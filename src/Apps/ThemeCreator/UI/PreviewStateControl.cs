@@ -36,6 +36,12 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 			{
 				tw.UpdatePreview(state);
 			}
+			else if (tw != null && tw.DataContext is StyleDocumentViewModel vm)
+			{
+				// With no state left, the plain template shows no image.
+				vm.PreviewTemplateToUse = "none";
+				tw.RaisePropertyChanged("Image");
+			}
 		}
 
 		/// <summary>
