@@ -99,31 +99,32 @@ namespace Zenvatix.Apps.ThemeCreator
         public void WindowMoveIntoView()
         {
             // Keep at least half the window's height on the virtual screen; otherwise pull it up
-            // so its bottom edge meets the screen's bottom edge. With a 1080-high screen, a saved
-            // top of 900 and a height of 400, 900 + 200 = 1100 > 1080, so the top becomes 1080 -
-            // 400 = 680.
-            if (_windowTop + (_windowHeight / 2) > SystemParameters.VirtualScreenHeight)
+            // so its bottom edge meets the screen's bottom edge. With a 1080-high screen at top 0,
+            // a saved top of 900 and a height of 400, 900 + 200 = 1100 > 1080, so the top becomes
+            // 1080 - 400 = 680.
+            if (_windowTop + (_windowHeight / 2) > SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight)
             {
-                _windowTop = SystemParameters.VirtualScreenHeight - _windowHeight;
+                _windowTop = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight - _windowHeight;
             }
 
-            // Same rule horizontally. With a 1920-wide screen, a saved left of 1800 and a width of
-            // 600, 1800 + 300 = 2100 > 1920, so the left becomes 1920 - 600 = 1320.
-            if (_windowLeft + (_windowWidth / 2) > SystemParameters.VirtualScreenWidth)
+            // Same rule horizontally. With a 1920-wide screen at left 0, a saved left of 1800 and a
+            // width of 600, 1800 + 300 = 2100 > 1920, so the left becomes 1920 - 600 = 1320.
+            if (_windowLeft + (_windowWidth / 2) > SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth)
             {
-                _windowLeft = SystemParameters.VirtualScreenWidth - _windowWidth;
+                _windowLeft = SystemParameters.VirtualScreenLeft + SystemParameters.VirtualScreenWidth - _windowWidth;
             }
 
-            // Runs after the adjustments above, so a negative saved top, or one pushed below zero,
-            // ends at zero.
-            if (_windowTop < 0)
+            // Runs after the adjustments above, so a saved top above the virtual screen, or one
+            // pushed above it, ends at its top edge. A display left of or above the primary one
+            // gives the virtual screen a negative origin, so a negative position can be valid.
+            if (_windowTop < SystemParameters.VirtualScreenTop)
             {
-                _windowTop = 0;
+                _windowTop = SystemParameters.VirtualScreenTop;
             }
 
-            if (_windowLeft < 0)
+            if (_windowLeft < SystemParameters.VirtualScreenLeft)
             {
-                _windowLeft = 0;
+                _windowLeft = SystemParameters.VirtualScreenLeft;
             }
         }
 
