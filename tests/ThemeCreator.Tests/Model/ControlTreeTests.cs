@@ -33,8 +33,9 @@ namespace ThemeCreator.Tests.Model
             var slot = new ControlStyle(null) { refStyle = new ThemeControlStyle("button") };
             ThemeStyle s7 = NewStyle(7), s8 = NewStyle(8);
 
-            // The clipboard hands back a copy of style 7; the slot links the theme's own.
-            slot.PasteStyles(new List<ThemeStyle> { new ThemeStyle(theme) { UIDAttribute = 7 }, s8, s7 });
+            // The clipboard hands back a copy of style 7; the slot links the theme's own. Style 5,
+            // deleted from the theme since it was copied, is skipped.
+            slot.PasteStyles(new List<ThemeStyle> { new ThemeStyle(theme) { UIDAttribute = 7 }, new ThemeStyle(theme) { UIDAttribute = 5 }, s8, s7 });
             slot.PasteStyles(new List<ThemeStyle> { s8 });
             Assert.Equal(new uint[] { 7, 8 }, slot.refStyle.StyleIDs);
             Assert.Equal(new[] { s7, s8 }, slot.AssociatedStyles.Select(a => a.refStyle));

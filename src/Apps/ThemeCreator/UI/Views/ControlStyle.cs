@@ -144,7 +144,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
         /// <summary>
         /// Styles whose UID is already in the group are skipped, so pasting the same list twice
         /// adds nothing. The clipboard hands back copies, so each added entry links the theme's own
-        /// style with that UID, and gets its own RefreshStyleEvent.
+        /// style with that UID, and gets its own RefreshStyleEvent. A UID the theme no longer has
+        /// (the style was deleted after it was copied) is skipped.
         /// </summary>
         public void PasteStyles(List<ThemeStyle> styleList)
         {
@@ -153,6 +154,8 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
                 if (refStyle.ContainsStyleByID(pastedStyle.UIDAttribute) == false)
                 {
                     ThemeStyle themeStyle = CoreDataSingleton.Instance.ThemeContext.GetStyleByID(pastedStyle.UIDAttribute);
+                    if (themeStyle == null)
+                        continue;
                     refStyle.AddStyleByID(themeStyle.UIDAttribute);
                     AssociatedStyle newStyle = new AssociatedStyle();
                     newStyle.Parent = this;
