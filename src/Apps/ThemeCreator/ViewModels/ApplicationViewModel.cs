@@ -1687,7 +1687,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         {
             if (MessageDialog.Show("New Version Available", "There is a newer version of Theme Creator available. (" + newVer + ") You may not be able to open projects created by later verisons, so we suggest you upgrade.", "Do you want to download the latest installer?", MessageIcon.Warning, MessageButton.YesNo) == MessageButton.Yes)
             {
-                string link = "http://downloads.example/themecreator/setup.exe";
+                string link = "https://downloads.example/themecreator/setup.exe";
 
                 try
                 {
