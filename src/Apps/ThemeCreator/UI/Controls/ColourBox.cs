@@ -33,7 +33,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Controls {
                                         new FrameworkPropertyMetadata(OnEditColourChanged));
 
         public static bool NormaliseColour(string colour, ref string normalised, bool expand) {
-            normalised = colour.Trim().ToUpper();
+            normalised = colour?.Trim().ToUpper();
             // Can't load an empty colour.
             if (string.IsNullOrEmpty(normalised)) {
                 normalised = "80FF0000";
