@@ -437,9 +437,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
         /// <summary>
         /// Any requested zoom that would make the image overflow its box is replaced by "Fit". Every
         /// change is announced, a resize's switch to "Fit" too, so the selector shows the zoom in
-        /// use. The comparison uses the already-stored
-        /// new scale, because CurrentStateImageWidth reads CurrentScale. The first time this setter
-        /// runs, the constraints are still 0, so any image at all forces "Fit".
+        /// use. The comparison uses the already-stored new scale, because CurrentStateImageWidth
+        /// reads CurrentScale. The first time this setter runs, the constraints are still 0, so any
+        /// image at all forces "Fit".
         /// </summary>
         public ScaleFactor CurrentScale
         {
