@@ -13,7 +13,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public DefineBitsJpeg2Tag() :
             base()
         {
-            this._tagCode = 21;
+            this._tagCode = (int)TagCodeEnum.DefineBitsJpeg2;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)

@@ -22,7 +22,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public DefineBitsLossLess2Tag() :
             base()
         {
-            this._tagCode = 36;
+            this._tagCode = (int)TagCodeEnum.DefineBitsLossLess2;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)

@@ -25,7 +25,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public DefineFont3Tag() :
             base()
         {
-            this._tagCode = 75;
+            this._tagCode = (int)TagCodeEnum.DefineFont3;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)

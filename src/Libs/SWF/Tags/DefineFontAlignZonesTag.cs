@@ -14,7 +14,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public DefineFontAlignZonesTag() :
             base()
         {
-            this._tagCode = 73;
+            this._tagCode = (int)TagCodeEnum.DefineFontAlignZones;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)

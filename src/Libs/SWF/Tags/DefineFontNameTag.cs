@@ -13,7 +13,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public DefineFontNameTag() :
             base()
         {
-            this._tagCode = 88;
+            this._tagCode = (int)TagCodeEnum.DefineFontName;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)

@@ -5,7 +5,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public FrameLabelTag() :
             base()
         {
-            this._tagCode = 43;
+            this._tagCode = (int)TagCodeEnum.FrameLabel;
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public ShowFrameTag() :
             base()
         {
-            this._tagCode = 1;
+            this._tagCode = (int)TagCodeEnum.ShowFrame;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Zenvatix.Libs.SWF.Tags
         public SymbolClassTag() :
             base()
         {
-            this._tagCode = 76;
+            this._tagCode = (int)TagCodeEnum.SymbolClass;
         }
 
         public override void ReadData(byte version, BufferedBinaryReader binaryReader)
