@@ -33,11 +33,7 @@ namespace Zenvatix.Libs.SWF.Tags
         /// </summary>
         public int GetSizeOf(byte version)
         {
-            int rt = 0;
-
-            rt = tagData.Length;
-
-            return rt;
+            return tagData.Length;
         }
     }
 }

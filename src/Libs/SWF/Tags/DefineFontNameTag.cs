@@ -30,13 +30,9 @@ namespace Zenvatix.Libs.SWF.Tags
 
         public int GetSizeOf(byte version)
         {
-            int rt = 0;
-
             // Two bytes for FontID, the character counts of both strings, then two more; both
             // strings must be set first or this throws.
-            rt = 2 + FontName.Length + FontCopyright.Length + 2;
-
-            return rt;
+            return 2 + FontName.Length + FontCopyright.Length + 2;
         }
     }
 }
