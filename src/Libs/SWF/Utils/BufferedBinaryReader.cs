@@ -36,7 +36,7 @@ namespace Zenvatix.Libs.SWF.Utils
         /// </summary>
         public uint ReadUBits(int count)
         {
-            uint rt = 0;
+            uint value = 0;
             for (int i = 0; i < count; i++)
             {
                 if (bitsLeft == 0)
@@ -45,9 +45,9 @@ namespace Zenvatix.Libs.SWF.Utils
                     bitsLeft = 8;
                 }
                 bitsLeft--;
-                rt = (rt << 1) | (uint)((bitBuffer >> bitsLeft) & 1);
+                value = (value << 1) | (uint)((bitBuffer >> bitsLeft) & 1);
             }
-            return rt;
+            return value;
         }
 
         /// <summary>
