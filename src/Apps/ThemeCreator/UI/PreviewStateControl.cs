@@ -19,7 +19,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 			DependencyProperty.Register("PreviewState", typeof(EditStyleState), typeof(PreviewStateControl),
 					new FrameworkPropertyMetadata(
 						new PropertyChangedCallback(PreviewStateProperty_Changed),
-						new CoerceValueCallback(PreviewStateProperty_ValueChanged)));
+						new CoerceValueCallback(PreviewStateProperty_Coerce)));
 
 		public EditStyleState PreviewState
 		{
@@ -49,7 +49,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		/// see the previous state here. When the value changes, the changed callback repeats the
 		/// update with the new state.
 		/// </summary>
-		public static object PreviewStateProperty_ValueChanged(DependencyObject sender, object baseValue)
+		public static object PreviewStateProperty_Coerce(DependencyObject sender, object baseValue)
 		{
 			var tw = sender as PreviewStateControl;
 			var state = baseValue as EditStyleState;
@@ -69,7 +69,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 			DependencyProperty.Register("ConstrainHeight", typeof(double), typeof(PreviewStateControl),
 					new FrameworkPropertyMetadata(
 						new PropertyChangedCallback(ConstrainHeightProperty_Changed),
-						new CoerceValueCallback(ConstrainHeightProperty_ValueChanged)));
+						new CoerceValueCallback(ConstrainHeightProperty_Coerce)));
 
 		public double ConstrainHeight
 		{
@@ -85,7 +85,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		/// Uses the incoming constraint directly, because ConstrainHeight still holds the old value
 		/// during coercion.
 		/// </summary>
-		public static object ConstrainHeightProperty_ValueChanged(DependencyObject sender, object baseValue)
+		public static object ConstrainHeightProperty_Coerce(DependencyObject sender, object baseValue)
 		{
 			var tw = sender as PreviewStateControl;
 			var val = (double)baseValue;
@@ -102,7 +102,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 			DependencyProperty.Register("ConstrainWidth", typeof(double), typeof(PreviewStateControl),
 					new FrameworkPropertyMetadata(
 						new PropertyChangedCallback(ConstrainWidthProperty_Changed),
-						new CoerceValueCallback(ConstrainWidthProperty_ValueChanged)));
+						new CoerceValueCallback(ConstrainWidthProperty_Coerce)));
 
 		public double ConstrainWidth
 		{
@@ -114,7 +114,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		{
 		}
 
-		public static object ConstrainWidthProperty_ValueChanged(DependencyObject sender, object baseValue)
+		public static object ConstrainWidthProperty_Coerce(DependencyObject sender, object baseValue)
 		{
 			var tw = sender as PreviewStateControl;
 			var val = (double)baseValue;
