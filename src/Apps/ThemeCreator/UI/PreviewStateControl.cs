@@ -29,18 +29,18 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 
 		private static void PreviewStateProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var tw = d as PreviewStateControl;
+			var preview = d as PreviewStateControl;
 			var state = e.NewValue as EditStyleState;
 
-			if (tw!=null && state!=null)
+			if (preview!=null && state!=null)
 			{
-				tw.UpdatePreview(state);
+				preview.UpdatePreview(state);
 			}
-			else if (tw != null && tw.DataContext is StyleDocumentViewModel vm)
+			else if (preview != null && preview.DataContext is StyleDocumentViewModel vm)
 			{
 				// With no state left, the plain template shows no image.
 				vm.PreviewTemplateToUse = "none";
-				tw.RaisePropertyChanged("Image");
+				preview.RaisePropertyChanged("Image");
 			}
 		}
 
@@ -51,12 +51,12 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		/// </summary>
 		public static object PreviewStateProperty_Coerce(DependencyObject sender, object baseValue)
 		{
-			var tw = sender as PreviewStateControl;
+			var preview = sender as PreviewStateControl;
 			var state = baseValue as EditStyleState;
 
-			if (tw != null && state != null)
+			if (preview != null && state != null)
 			{
-				tw.UpdatePreview(state);
+				preview.UpdatePreview(state);
 			}
 
 			return baseValue;
@@ -87,10 +87,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		/// </summary>
 		public static object ConstrainHeightProperty_Coerce(DependencyObject sender, object baseValue)
 		{
-			var tw = sender as PreviewStateControl;
+			var preview = sender as PreviewStateControl;
 			var val = (double)baseValue;
 
-			tw.Height = tw.ResetConstrainedDimension(tw.Height, tw.DefaultHeight, val);
+			preview.Height = preview.ResetConstrainedDimension(preview.Height, preview.DefaultHeight, val);
 
 			return baseValue;
 		}
@@ -116,10 +116,10 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 
 		public static object ConstrainWidthProperty_Coerce(DependencyObject sender, object baseValue)
 		{
-			var tw = sender as PreviewStateControl;
+			var preview = sender as PreviewStateControl;
 			var val = (double)baseValue;
 
-			tw.Width = tw.ResetConstrainedDimension(tw.Width, tw.DefaultWidth, val);
+			preview.Width = preview.ResetConstrainedDimension(preview.Width, preview.DefaultWidth, val);
 
 			return baseValue;
 		}
