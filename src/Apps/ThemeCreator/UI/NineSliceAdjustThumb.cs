@@ -41,18 +41,18 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 
 		private static void NSParamProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			var dd = d as NineSliceAdjustThumb;
+			var thumb = d as NineSliceAdjustThumb;
 			var newValue = (NSParameter)e.NewValue;
 
 			switch (newValue)
 			{
 				case NSParameter.X1:
 				case NSParameter.X2:
-					dd.Cursor = Cursors.SizeWE;
+					thumb.Cursor = Cursors.SizeWE;
 					break;
 				case NSParameter.Y1:
 				case NSParameter.Y2:
-					dd.Cursor = Cursors.SizeNS;
+					thumb.Cursor = Cursors.SizeNS;
 					break;
 				default:
 					break;
@@ -65,18 +65,18 @@ namespace Zenvatix.Apps.ThemeCreator.UI
 		/// </summary>
 		public static object NSParamProperty_Coerce(DependencyObject d, object value)
 		{
-			var dd = d as NineSliceAdjustThumb;
+			var thumb = d as NineSliceAdjustThumb;
 			var newValue = (NSParameter)value;
 
 			switch (newValue)
 			{
 				case NSParameter.X1:
 				case NSParameter.X2:
-					dd.Cursor = Cursors.SizeWE;
+					thumb.Cursor = Cursors.SizeWE;
 					break;
 				case NSParameter.Y1:
 				case NSParameter.Y2:
-					dd.Cursor = Cursors.SizeNS;
+					thumb.Cursor = Cursors.SizeNS;
 					break;
 				default:
 					break;
