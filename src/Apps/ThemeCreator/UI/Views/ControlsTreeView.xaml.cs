@@ -169,15 +169,15 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
                             // published several times.
                             foreach (uint styleId in style.StyleIDs)
                             {
-                                ThemeStyle item = viewModel.CurrentTheme.GetStyleByID(styleId);
+                                ThemeStyle themeStyle = viewModel.CurrentTheme.GetStyleByID(styleId);
 
-                                if (item != null)
+                                if (themeStyle != null)
                                 {
-                                    AssociatedStyle item2 = new AssociatedStyle();
-                                    item2.Parent = cStyle;
-                                    item2.refStyle = item;
-                                    cStyle.AssociatedStyles.Add(item2);
-                                    CoreDataSingleton.Instance.EventAggregator.GetEvent<RefreshStyleEvent>().Publish(item);
+                                    AssociatedStyle aStyle = new AssociatedStyle();
+                                    aStyle.Parent = cStyle;
+                                    aStyle.refStyle = themeStyle;
+                                    cStyle.AssociatedStyles.Add(aStyle);
+                                    CoreDataSingleton.Instance.EventAggregator.GetEvent<RefreshStyleEvent>().Publish(themeStyle);
                                 }
                             }
 
@@ -247,12 +247,12 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Views
                 {
                     foreach (ControlStyle cStyle in control.ControlStyles)
                     {
-                        AssociatedStyle item = cStyle.AssociatedStyles.FirstOrDefault(item2 => item2.StyleID == styleID);
+                        AssociatedStyle item = cStyle.AssociatedStyles.FirstOrDefault(aStyle => aStyle.StyleID == styleID);
                         while (item != null)
                         {
                             cStyle.AssociatedStyles.Remove(item);
                             CoreDataSingleton.Instance.EventAggregator.GetEvent<RefreshStyleEvent>().Publish(item.refStyle);
-                             item = cStyle.AssociatedStyles.FirstOrDefault(item2 => item2.StyleID == styleID);
+                             item = cStyle.AssociatedStyles.FirstOrDefault(aStyle => aStyle.StyleID == styleID);
                         }
                         // The theme has re-chosen the slot's default.
                         cStyle.RefreshStyleProperties();
