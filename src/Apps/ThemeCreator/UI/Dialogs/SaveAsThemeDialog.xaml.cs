@@ -13,13 +13,13 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 	/// </summary>
 	public partial class SaveAsThemeDialog : Window
 	{
-		private SaveAsThemeViewModel newVM = null;
+		private SaveAsThemeViewModel saveAsVM = null;
 
 		public SaveAsThemeDialog()
 		{
 			InitializeComponent();
 
-			newVM = (SaveAsThemeViewModel)this.DataContext;
+			saveAsVM = (SaveAsThemeViewModel)this.DataContext;
 		}
 
 		private void BrowseWorkingDirectory(object sender, RoutedEventArgs e)
@@ -43,7 +43,7 @@ namespace Zenvatix.Apps.ThemeCreator.UI.Dialogs
 			string message = String.Empty;
 
 			// On failure the view model fills message; it is shown and the dialog stays open.
-			if (newVM.SaveAsNewTheme(ref message))
+			if (saveAsVM.SaveAsNewTheme(ref message))
 			{
 				this.Close();
 			}
