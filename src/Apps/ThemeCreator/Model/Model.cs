@@ -90,7 +90,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
             long i = 1;
             foreach (byte b in Guid.NewGuid().ToByteArray())
             {
-                i *= ((int) b + 1);
+                i *= (b + 1);
             }
             // Multiplies (byte + 1) over all 16 GUID bytes, letting the product wrap in 64 bits,
             // then subtracts the current tick count. "X16" pads the result to exactly 16 hex
@@ -1157,7 +1157,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.StringUtility
             Match m = re.Match(label);
             if (m.Success)
             {
-                ret = Convert.ToString(m.Groups[1].Value);
+                ret = m.Groups[1].Value;
             }
 
             return ret;

@@ -63,7 +63,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
             // This runs after this(), so the font built there is discarded in favour of one tied
             // to the theme.
-            Font = new ThemeFontStyle((ThemeFontStyle)null, theme, true);
+            Font = new ThemeFontStyle(null, theme, true);
         }
 
         /// <summary>
