@@ -86,8 +86,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model {
         public String AppVersion {
             get {
                 System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                string version = fvi.ProductVersion;
-                return version;
+                return fvi.ProductVersion;
             }
         }
 

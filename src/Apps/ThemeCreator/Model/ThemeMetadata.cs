@@ -92,7 +92,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
             // Every field is a string, so copying the references gives an independent copy; a new
             // property must be added here too or the clone will drop it.
-            ThemeMetadata metaClone = new ThemeMetadata()
+            return new ThemeMetadata()
             {
                 OriginalSourceApp = this.OriginalSourceApp,
                 OriginalSourceAppVersion = this.OriginalSourceAppVersion,
@@ -102,8 +102,6 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 LastSavedByApp = this.LastSavedByApp,
                 LastSavedByAppVersion = this.LastSavedByAppVersion
             };
-
-            return metaClone;
         }
     }
 
@@ -176,7 +174,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
             // Starts from the constructor defaults and then overwrites every field, so nothing
             // from the defaults leaks into the copy.
-            ThemeProjectDefaults defaultsClone = new ThemeProjectDefaults()
+            return new ThemeProjectDefaults()
             {
                 FontFamily = this.FontFamily,
                 FontSize = this.FontSize,
@@ -184,8 +182,6 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 FontIsItalic = this.FontIsItalic,
                 FontColour = this.FontColour
             };
-
-            return defaultsClone;
         }
     }
 }

@@ -27,8 +27,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model.Fonts
 		/// </summary>
 		public FontStyle GetRegularOrFirst()
 		{
-			FontStyle regular = Styles.FirstOrDefault();
-			return regular;
+			return Styles.FirstOrDefault();
 		}
 
 		/// <summary>
