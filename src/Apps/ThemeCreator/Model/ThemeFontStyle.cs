@@ -508,7 +508,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
             return VerticalAlign;
         }
 
-        public ThemeFontStyle.AntiAlias GetFinalFontAntiAliasig(ThemeStyleState refState)
+        public ThemeFontStyle.AntiAlias GetFinalFontAntiAliasing(ThemeStyleState refState)
         {
             if (StateOverridesFontAntiAliasing(refState))
             {
