@@ -533,9 +533,9 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 {
                     // Iterates over a copy because RemoveAll below changes the live StyleIDs list
                     // during the loop.
-                    var deletedStyle = new List<uint>(tcs.StyleIDs);
+                    var listedIDs = new List<uint>(tcs.StyleIDs);
 
-                    foreach (var styleID in deletedStyle)
+                    foreach (var styleID in listedIDs)
                     {
                         //if can't find a style for the ID
                         if (Styles.FirstOrDefault(item => item.UIDAttribute == styleID) == null)
@@ -724,13 +724,13 @@ namespace Zenvatix.Apps.ThemeCreator.Model
                 return false; //if the control doesn't exist in the installed control reference there is no data loss
             }
 
-            foreach (ThemeControlStyle refStyle in tCtrl.ControlStyles)
+            foreach (ThemeControlStyle thisStyle in tCtrl.ControlStyles)
             {
                 //find the style container that matches
-                ThemeControlStyle thisStyle = reference.GetStyleTargetByEntityName(refStyle.StyleEntity);
+                ThemeControlStyle refStyle = reference.GetStyleTargetByEntityName(thisStyle.StyleEntity);
 
                 //if we don't contain that style but contain style IDs within it then there is a problem
-                if (thisStyle == null && refStyle.StyleIDs.Count > 0)
+                if (refStyle == null && thisStyle.StyleIDs.Count > 0)
                 {
                     return true;
                 }
