@@ -81,8 +81,8 @@ namespace Zenvatix.Apps.ThemeCreator.Model {
 
         public void ReadControls() {
             try {
-                string sCurDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Zenvatix\Theme Creator\XML";
-                string[] filelist = Directory.GetFiles(sCurDir, "*.xml", SearchOption.TopDirectoryOnly);
+                string xmlFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Zenvatix\Theme Creator\XML";
+                string[] filelist = Directory.GetFiles(xmlFolder, "*.xml", SearchOption.TopDirectoryOnly);
                 foreach (string file in filelist) {
                     XmlSerializer objXmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(ReferenceControl));
                     System.Xml.XmlTextReader txtReader = new System.Xml.XmlTextReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));

@@ -13,10 +13,10 @@ namespace Zenvatix.Apps.ThemeCreator.Model
 
         public ThemeImageReference()
         {
-            string guid12 = System.Guid.NewGuid().ToString();
+            string guid = System.Guid.NewGuid().ToString();
             // The last 12 characters of a GUID string are hex digits, with no dash, so the suffix
             // is valid in a class name.
-            _compileUID = guid12.Substring(guid12.Length - 12);
+            _compileUID = guid.Substring(guid.Length - 12);
         }
 
         public string ImageFilename { get; set; }

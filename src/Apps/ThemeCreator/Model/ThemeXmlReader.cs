@@ -479,7 +479,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
     /// The name, Type and Category attributes must be read here, before ParseControlEntity moves
     /// the reader off the control start tag. A missing attribute comes back as null.
     /// </summary>
-    private bool ParseControlStylesCollection(List<ThemeControl> styles)
+    private bool ParseControlStylesCollection(List<ThemeControl> controls)
     {
       var b = true;
 
@@ -493,12 +493,12 @@ namespace Zenvatix.Apps.ThemeCreator.Model
           case XmlNodeType.Element:
             if (rdr.Name.ToLower() == "control")
             {
-              ThemeControl ctrlStyle = new ThemeControl();
-              ctrlStyle.NameAttribute = rdr.GetAttribute("name");
-              ctrlStyle.TypeAttribute = rdr.GetAttribute("Type");
-              ctrlStyle.CategoryAttribute = rdr.GetAttribute("Category");
-              styles.Add(ctrlStyle);
-              b = ParseControlEntity(ctrlStyle);
+              ThemeControl control = new ThemeControl();
+              control.NameAttribute = rdr.GetAttribute("name");
+              control.TypeAttribute = rdr.GetAttribute("Type");
+              control.CategoryAttribute = rdr.GetAttribute("Category");
+              controls.Add(control);
+              b = ParseControlEntity(control);
             }
             else
               throw new Exception("XML Control Styles - Unhandled entity:" + rdr.Name);
