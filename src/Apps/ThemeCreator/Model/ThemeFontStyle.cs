@@ -129,7 +129,7 @@ namespace Zenvatix.Apps.ThemeCreator.Model
         {
             if (initialiseWithDefaults)
             {
-                Name = "Arial"; ;
+                Name = "Arial";
                 IsBold = false;
                 IsItalic = false;
                 Size = 10;
