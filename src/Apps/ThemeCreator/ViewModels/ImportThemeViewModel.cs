@@ -303,12 +303,12 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                             break;
                         }
 
-                        UInt32 j_ = 0;
+                        UInt32 resolvedCount = 0;
                         foreach (ImportImageClass imgClass in imgClassList)
                         {
-                            j_++;
+                            resolvedCount++;
                             imgClass.charID = tagSC.SymList[imgClass.className];
-                            TaskProgress = (j_ * 100 / ((UInt32)imgClassList.Count));
+                            TaskProgress = (resolvedCount * 100 / ((UInt32)imgClassList.Count));
                             this.RaisePropertyChanged("TaskProgress");
                         }
                         state = ImportStates.WRITE_IMAGES;
@@ -434,11 +434,11 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 importedTheme.MergeInstalledControls(CoreDataSingleton.Instance.InstalledControls);
             }
             
-            string zzworkingpath = String.Format("{0}\\Working\\", projectPath);
+            string workingPath = String.Format("{0}\\Working\\", projectPath);
             // Try to delete the project's working folder
-            if (Directory.Exists(zzworkingpath))
+            if (Directory.Exists(workingPath))
             {
-                Directory.Delete(zzworkingpath, true);
+                Directory.Delete(workingPath, true);
             }
             return importedTheme;
         }
