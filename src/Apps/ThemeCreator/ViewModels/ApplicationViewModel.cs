@@ -704,7 +704,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             // Tell the ImageList that a style is closed and clear in use or open flags...
             List<ThemeStyleState> sList = doc.refStyle.States;
             // Set for a state that another open document also holds; it is reset for each state.
-            bool flagUnique = false;
+            bool heldByOtherDocument = false;
             bool noOtherStyleEditingDocuments = false;
 
             // A style with no states clears no image flags at all.
@@ -714,7 +714,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 {
                     foreach (ThemeStyleState themeState in sList)
                     {
-                        flagUnique = false;
+                        heldByOtherDocument = false;
 
                         // Is this state also held by another open style document
                         foreach (StyleDocumentViewModel stDocViewModel in EditingStyles)
@@ -723,18 +723,18 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                             {
                                 if (stDocViewModel.refStyle.States.IndexOf(themeState) != -1)
                                 {
-                                    flagUnique = true;
+                                    heldByOtherDocument = true;
                                 }
                             }
                         }
 
-                        if (!flagUnique)
+                        if (!heldByOtherDocument)
                         {
-                            ProjectImage projectImage2 = projectImagesViewModel.ImageList.FirstOrDefault(pi => pi.Name == themeState.ImageFilename);
+                            ProjectImage projectImage = projectImagesViewModel.ImageList.FirstOrDefault(pi => pi.Name == themeState.ImageFilename);
 
-                            if (projectImage2 != null)
+                            if (projectImage != null)
                             {
-                                projectImage2.RemoveReferencesIsOpenIsInUse();
+                                projectImage.RemoveReferencesIsOpenIsInUse();
                             }
                         }
 
@@ -1151,16 +1151,16 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 
             // The registry is read through the 32-bit view whatever the process bitness. If the
             // key is absent, InstalledControls is left empty, because it was cleared first.
-            using (RegistryKey rk64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(@"SOFTWARE\Crestron Electronics Inc.\Crestron Core 3 UI Controls", false))
+            using (RegistryKey controlsKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(@"SOFTWARE\Crestron Electronics Inc.\Crestron Core 3 UI Controls", false))
             {
-                if (null == rk64)
+                if (null == controlsKey)
                     return;
 
-                string path = (string)rk64.GetValue("SysCtrls Path");
+                string path = (string)controlsKey.GetValue("SysCtrls Path");
                 if (null != path)
                     ScrapeControls(path + "\\controls");
 
-                path = (string)rk64.GetValue("UserCtrls Path");
+                path = (string)controlsKey.GetValue("UserCtrls Path");
                 if (null != path)
                     ScrapeControls(path + "\\controls");
             }
@@ -1266,9 +1266,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                                 // that copy, so the thumbnail file on disk is not left open after
                                 // loading.
                                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
-                                byte[] bmY = System.IO.File.ReadAllBytes(thumbnailPath);
+                                byte[] thumbnailBytes = System.IO.File.ReadAllBytes(thumbnailPath);
 
-                                ms.Write(bmY, 0, bmY.Length);
+                                ms.Write(thumbnailBytes, 0, thumbnailBytes.Length);
                                 ms.Position = 0;
 
                                 BitmapImage img = new BitmapImage();
