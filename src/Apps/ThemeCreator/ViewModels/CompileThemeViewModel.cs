@@ -169,7 +169,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                     {
                         // XMLStates run from START = 0 to COMPLETE = 14, so this gives 0–100. For
                         // example, WRITE (13) gives 1300 / 14 = 92.
-                        TaskProgress = (uint)((UInt32)state * 100) / 14;
+                        TaskProgress = ((UInt32)state * 100) / (UInt32)XMLStates.COMPLETE;
                         RaisePropertyChanged("TaskProgress");
                         switch (state)
                         {
@@ -821,7 +821,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 // States count from START = 0 to COMPLETE = 11, so dividing by 11 maps the loop
                 // onto 0–100. For example, BUILD_XML (7) shows 700 / 11 = 63. TERMINATE is never
                 // shown because the loop exits first.
-                OverallProgress = ((UInt32)state * 100) / 11;
+                OverallProgress = ((UInt32)state * 100) / (UInt32)CompileStates.COMPLETE;
                 RaisePropertyChanged("OverallProgress");
                 TaskProgress = 0;
                 RaisePropertyChanged("TaskProgress");

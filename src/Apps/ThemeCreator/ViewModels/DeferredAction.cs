@@ -32,7 +32,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 		{
 			// An infinite period makes the timer one-shot; calling again before it fires replaces
 			// the pending due time.
-			timer.Change(delay, TimeSpan.FromMilliseconds(-1));
+			timer.Change(delay, Timeout.InfiniteTimeSpan);
 		}
 
 		public void Dispose()
