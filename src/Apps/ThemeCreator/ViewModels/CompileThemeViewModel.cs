@@ -96,7 +96,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             MessageDialog.Show("Compilation Error", "One of the SWF compilation steps has failed in generation the theme file. This may be a Java or Flex SDK path issue?", msg, MessageIcon.Error, MessageButton.Ok, null);
 
         }
-        private void OnCompilationFailedEventHandlerTest(string[] payload)
+        private void OnCompilationFailedExtendedEventHandler(string[] payload)
         {
             MessageDialog.Show(payload[0], payload[1], payload[2], MessageIcon.Error, MessageButton.Ok, null);
 
@@ -195,8 +195,8 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                                         // Dump the compiled output into a byte[] array, not with standard read (comments metadata kills it)
                                         MemoryStream outImageStream = new MemoryStream();
                                         var previewImage = new BitmapImage();
-                                        var tempStream = File.ReadAllBytes(CoreDataSingleton.Instance.ThemeContextDirectory + "\\Images\\" + refApp.CurrentTheme.PreviewImageFilename);
-                                        outImageStream.Write(tempStream, 0, tempStream.Length);
+                                        var imageBytes = File.ReadAllBytes(CoreDataSingleton.Instance.ThemeContextDirectory + "\\Images\\" + refApp.CurrentTheme.PreviewImageFilename);
+                                        outImageStream.Write(imageBytes, 0, imageBytes.Length);
                                         outImageStream.Position = 0;
                                         previewImage.BeginInit();
                                         previewImage.StreamSource = outImageStream;
@@ -988,7 +988,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                                 // The handler is subscribed before publishing so that this
                                 // extended three-part message has a receiver. It is delivered on
                                 // the UI thread.
-                                CoreDataSingleton.Instance.EventAggregator.GetEvent<CompilationFailedEventExtended>().Subscribe(this.OnCompilationFailedEventHandlerTest, ThreadOption.UIThread);
+                                CoreDataSingleton.Instance.EventAggregator.GetEvent<CompilationFailedEventExtended>().Subscribe(this.OnCompilationFailedExtendedEventHandler, ThreadOption.UIThread);
                                 CoreDataSingleton.Instance.EventAggregator.GetEvent<CompilationFailedEventExtended>().Publish(error);
                                 state = CompileStates.TERMINATE;
                                 return false;
