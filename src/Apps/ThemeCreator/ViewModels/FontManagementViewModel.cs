@@ -41,10 +41,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 		{
 			ApplicationViewModel theModel = (ApplicationViewModel)Application.Current.Properties["TheApp"];
 			// Lists every font family the current theme references, building one row per family.
-			ThemeFontReferenceCollection empty = theModel.CurrentTheme.EnumerateReferencedFontFamilies(null, false);
+			ThemeFontReferenceCollection referencedFonts = theModel.CurrentTheme.EnumerateReferencedFontFamilies(null, false);
 
 			FontList.Clear();
-			foreach (ThemeFontName family in empty.FontNames)
+			foreach (ThemeFontName family in referencedFonts.FontNames)
 			{
 				FontList.Add(new FontNameViewModel(family));
 			}

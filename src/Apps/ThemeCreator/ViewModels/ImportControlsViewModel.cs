@@ -166,11 +166,11 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			{
 				//Find out if the control has any encoded styles
 				bool encodedStyles = false;
-				foreach (ThemeControlStyle buildStyle in ctrl.ControlStyles)
+				foreach (ThemeControlStyle sourceStyle in ctrl.ControlStyles)
 				{
 					// Only controls with at least one assigned style ID are offered, since others
 					// would import nothing.
-					if (buildStyle.StyleIDs.Count > 0)
+					if (sourceStyle.StyleIDs.Count > 0)
 					{
 						encodedStyles = true;
 						break;
@@ -231,17 +231,17 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 						currentTheme.Controls.Add(copiedControl);
 					}
 
-					foreach (ThemeControlStyle buildStyle in ctrl.refCtrl.ControlStyles)
+					foreach (ThemeControlStyle sourceStyle in ctrl.refCtrl.ControlStyles)
 					{
 						// Get a matching style entity for this control
-						ThemeControlStyle destStyleEntity = copiedControl.GetStyleTargetByEntityName(buildStyle.StyleEntity);
+						ThemeControlStyle destStyleEntity = copiedControl.GetStyleTargetByEntityName(sourceStyle.StyleEntity);
 						// Style entities the destination control lacks are skipped, along with
 						// their styles.
 						if (destStyleEntity != null)
 						{
 
 							//Import the supporting styles
-							foreach (uint copiedStyleID in buildStyle.StyleIDs)
+							foreach (uint copiedStyleID in sourceStyle.StyleIDs)
 							{
 								if (!CopiedStyleIDs.ContainsKey(copiedStyleID))
 								{
@@ -263,9 +263,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 							}
 							// The default is remapped only when its ID was among the styles
 							// imported above. Otherwise the destination keeps its own default.
-							if (CopiedStyleIDs.ContainsKey(buildStyle.DefaultStyleID))
+							if (CopiedStyleIDs.ContainsKey(sourceStyle.DefaultStyleID))
 							{
-								destStyleEntity.DefaultStyleID = CopiedStyleIDs[buildStyle.DefaultStyleID];
+								destStyleEntity.DefaultStyleID = CopiedStyleIDs[sourceStyle.DefaultStyleID];
 							}
 						}
 					}
@@ -305,23 +305,23 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			theStyle.NameAttribute = dstTheme.GetUniqueStyleName(theStyle.NameAttribute);
 
 			//Import all image that are referenced by this style			
-			foreach (ThemeStyleState imgData in theStyle.States)
+			foreach (ThemeStyleState state in theStyle.States)
 			{
 				// A state without an image has nothing to copy.
-				if (string.IsNullOrEmpty(imgData.ImageFilename))
+				if (string.IsNullOrEmpty(state.ImageFilename))
 					continue;
 				//Check to see if this image has already been copied; if so reuse it
-				if (CopiedImageNames.ContainsKey(imgData.ImageFilename))
+				if (CopiedImageNames.ContainsKey(state.ImageFilename))
 				{
-					imgData.ImageFilename = CopiedImageNames[imgData.ImageFilename];
+					state.ImageFilename = CopiedImageNames[state.ImageFilename];
 					continue;
 				}
-				string importImageFilename = imgData.ImageFilename;
+				string importImageFilename = state.ImageFilename;
 				string uniqueImagename = GetUniqueImageFilename(importImageFilename);
 				// Recorded before the copy runs, so a missing source file still keeps its renamed
 				// reference and is not attempted again.
 				CopiedImageNames.Add(importImageFilename, uniqueImagename);
-				imgData.ImageFilename = uniqueImagename;
+				state.ImageFilename = uniqueImagename;
 
 				string srcFilepath = SourceDirectory + "\\Images\\" + importImageFilename;
 				string dstFilepath = Model.CoreDataSingleton.Instance.ThemeContextDirectory + "\\Images\\" + uniqueImagename;

@@ -88,7 +88,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 				}
 			}
 
-			ApplicationViewModel theView = (ApplicationViewModel)Application.Current.Properties["TheApp"];
+			ApplicationViewModel appVm = (ApplicationViewModel)Application.Current.Properties["TheApp"];
 
 			string srcImageDir = Model.CoreDataSingleton.Instance.ThemeContextDirectory + "\\Images";
 
@@ -116,7 +116,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			{
 				// Only referenced images are copied. Each name is first checked to stay inside the
 				// source Images folder.
-				foreach (ThemeImageReference img in theView.CurrentTheme.GenerateReferencedImages(true))
+				foreach (ThemeImageReference img in appVm.CurrentTheme.GenerateReferencedImages(true))
 				{
 					if (img.ImageExists && IsInsideDirectory(srcImageDir, string.Format(@"{0}\{1}", srcImageDir, img.ImageFilename)))
 					{
@@ -132,11 +132,11 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 				}
 
 				//Copy the theme preview image
-				if (!string.IsNullOrEmpty(theView.CurrentTheme.PreviewImageFilename) && IsInsideDirectory(srcImageDir, string.Format(@"{0}\{1}", srcImageDir, theView.CurrentTheme.PreviewImageFilename)))
+				if (!string.IsNullOrEmpty(appVm.CurrentTheme.PreviewImageFilename) && IsInsideDirectory(srcImageDir, string.Format(@"{0}\{1}", srcImageDir, appVm.CurrentTheme.PreviewImageFilename)))
 				{
 					try
 					{
-						File.Copy(string.Format(@"{0}\{1}", srcImageDir, theView.CurrentTheme.PreviewImageFilename), string.Format(@"{0}\{1}", imagesDirectory, Path.GetFileName(theView.CurrentTheme.PreviewImageFilename)), true);
+						File.Copy(string.Format(@"{0}\{1}", srcImageDir, appVm.CurrentTheme.PreviewImageFilename), string.Format(@"{0}\{1}", imagesDirectory, Path.GetFileName(appVm.CurrentTheme.PreviewImageFilename)), true);
 					}
 					catch (Exception e)
 					{ }
@@ -147,9 +147,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
 			string projectPath = string.Format(@"{0}\{1}\{1}.sgproj", Properties.Settings.Default.NewThemeWorkingDirectory, this.ThemeName);
 			// Renamed only after the folders and images are in place, so the earlier failures
 			// leave the current theme's name unchanged.
-			theView.CurrentTheme.Name = ThemeName;            
+			appVm.CurrentTheme.Name = ThemeName;            
 
-			if (theView.SaveAsProject(projectPath, false))
+			if (appVm.SaveAsProject(projectPath, false))
 			{
 				return true;
 			}

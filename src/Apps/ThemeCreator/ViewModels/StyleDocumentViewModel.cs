@@ -616,15 +616,15 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             }
             else if (dropInfo.Data is ProjectImage || dropInfo.Data is List<ProjectImage>)
             {
-                List<ProjectImage> ImageFilenames;
+                List<ProjectImage> droppedImages;
 
                 if (dropInfo.Data is ProjectImage)
                 {
-                    ImageFilenames = new List<ProjectImage>();
-                    ImageFilenames.Add((ProjectImage)dropInfo.Data);
+                    droppedImages = new List<ProjectImage>();
+                    droppedImages.Add((ProjectImage)dropInfo.Data);
                 }
                 else
-                    ImageFilenames = dropInfo.Data as List<ProjectImage>;
+                    droppedImages = dropInfo.Data as List<ProjectImage>;
 
                 if ((dropInfo.KeyStates & System.Windows.DragDropKeyStates.ControlKey) == System.Windows.DragDropKeyStates.ControlKey)
                 {
@@ -636,10 +636,10 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                     if (state != null)
                         insertIndex = (int)state.Index - 1;
 
-                    refStyle.UpdateStatesFromProjectImagesAtIndex(ImageFilenames, insertIndex);
+                    refStyle.UpdateStatesFromProjectImagesAtIndex(droppedImages, insertIndex);
                 }
                 else
-                    refStyle.AddStatesFromProjectImagesAtIndex(ImageFilenames, dropInfo.InsertIndex);
+                    refStyle.AddStatesFromProjectImagesAtIndex(droppedImages, dropInfo.InsertIndex);
 
                 RebuildStates();
                 Refresh();
