@@ -626,12 +626,11 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             styleForEditing.IsStyleInUse = true;
 
 
-            ThemeStyle ts = style;
             ProjectImagesViewModel projectImagesViewModel = (ProjectImagesViewModel)ProjectImages.DataContext;
 
-            if (ts.States.Count > 0)
+            if (style.States.Count > 0)
             {
-                foreach (ThemeStyleState themeStyleState in ts.States)
+                foreach (ThemeStyleState themeStyleState in style.States)
                     {
                         ProjectImage projectImage = projectImagesViewModel.ImageList.FirstOrDefault(pi => pi.Name == themeStyleState.ImageFilename);
                         if (projectImage != null)

@@ -692,8 +692,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                 {
                     // The ID is cast to int before conversion, so it is written as a plain
                     // integer.
-                    int x = (int)id;
-                    writer.WriteElementString("StyleID", Convert.ToString(x));
+                    writer.WriteElementString("StyleID", Convert.ToString((int)id));
                 }
                 writer.WriteEndElement();
             }
