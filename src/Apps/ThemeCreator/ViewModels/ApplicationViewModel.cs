@@ -676,7 +676,7 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
             }
         }
 
-        public void UpdateStypeDocumentIfOpen(uint styleID)
+        public void UpdateStyleDocumentIfOpen(uint styleID)
         {
             StyleDocumentViewModel doc = EditingStyles.FirstOrDefault(item => item.StyleID == styleID);
 
