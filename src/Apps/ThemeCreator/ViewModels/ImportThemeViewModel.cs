@@ -234,9 +234,9 @@ namespace Zenvatix.Apps.ThemeCreator.ViewModels
                         CurrentTask = "Reading theme...";
                         this.RaisePropertyChanged("CurrentTask");
 
-                        ThemeXmlReader rt = new ThemeXmlReader();
+                        ThemeXmlReader xmlReader = new ThemeXmlReader();
                         CrestronThemeFontInfo fontInfo = new CrestronThemeFontInfo();
-                        importedTheme = rt.ReadTheme(String.Format("{0}\\Working\\{1}.xml", projectPath, OldThemeName), fontInfo, imgClassList);
+                        importedTheme = xmlReader.ReadTheme(String.Format("{0}\\Working\\{1}.xml", projectPath, OldThemeName), fontInfo, imgClassList);
                         if (importedTheme == null)
                         {
                             CurrentTask = "Failed reading theme configuration!";
